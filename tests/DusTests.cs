@@ -30,4 +30,41 @@ public class DusTests
                 Ui.Amount((decimal)p["fare"] + (decimal)p["tax"] + (decimal)p["surcharge"]), (string)b["salesPoint"] }, rows[i].Skip(21).Take(5));
         }
     }
+
+    [Fact]
+    public void PnrNarrowsTheRunToThatBooking()
+    {
+        var form = Run("2026-12-02", pnr: "DSR5T1");
+        var rows = Ui.Rows(form);
+        Assert.Equal(new[] { "DSR5T1" }, form.Rezervasyonlar.Select(r => r.pnr));
+        Assert.Equal(new[] { "ALI KAYA", "ZEYNEP KAYA", "EMRE KAYA" }, rows.Select(r => r[4]));
+        Assert.Equal(new[] { "DS114", "03.01.2027", "IST/DUS", "12:00/14:20" }, rows[2].Skip(17).Take(4));
+        Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
+    }
+
+    [Fact]
+    public void EmptyDayEndsWithNotFound()
+    {
+        var form = Run("2026-12-05");
+        Assert.Empty(form.Rezervasyonlar);
+        Assert.Equal(form.lang.mig_status_notfound, form.toolStripStatusLabel1.Text);
+    }
+
+    [Fact]
+    public void WrongPasswordEndsWithError()
+    {
+        var form = Run("2026-12-01", password: "falsch");
+        Assert.Empty(form.Rezervasyonlar);
+        Assert.Equal(form.lang.conn_status_error, form.toolStripStatusLabel1.Text);
+    }
+
+    [Fact]
+    public void PinFormLogsInWithTheAgentId()
+    {
+        var form = Ui.Open();
+        form.webBrowser1.Navigate("https://www.dusair.de/Default.aspx?login=pin");
+        Ui.Pump(() => form.webBrowser1.Document?.GetElementById("ContentPlaceHolder1_TBPINCode") != null);
+        form = Ui.Run("DUS", "2026-12-01", "", "", (string)Ui.Account("DUS")["agentId"], form: form);
+        Assert.Equal(new[] { "DS7K2P", "DS9QX4" }, form.Rezervasyonlar.Select(r => r.pnr));
+    }
 }
