@@ -319,8 +319,9 @@ namespace VelvoDor
                                 for (int i = 0; i < BigTable.Count(); i++)
                                 {
                                     // A later row with the same ticket number is folded into x by
-                                    // summing amount fields 4 to 7; x is the list's own first row,
-                                    // so the sums are written into that row in place.
+                                    // summing amount fields 4 to 7 and taken off the list; x is the
+                                    // list's own first row, so the sums are written into that row in
+                                    // place.
                                     if (x[1] == BigTable[i][1] && i != 0) //same ticket no?
                                     {
                                         x[4] = (float.Parse(x[4]) + float.Parse(BigTable[i][4])).ToString("0.00");
@@ -338,6 +339,8 @@ namespace VelvoDor
                                             BigTable.RemoveAt(0);
                                             FLAG = true;
                                         }
+                                        else
+                                            BigTable.RemoveAt(i--);
                                     }
                                 }
                                 // If a cancelling pair was removed, x is not kept; otherwise it is

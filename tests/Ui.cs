@@ -62,3 +62,35 @@ static class Ui
 
     public static string Amount(object value) => Convert.ToDecimal(value).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 }
+
+static class Expect
+{
+    static decimal D(object v) => Convert.ToDecimal(v);
+
+    /// <summary>
+    /// Checks one list row per passenger of the bookings, in order: status, PNR, ticket, gender,
+    /// name, the flights' slots, the amounts (as numbers, with a later fee added to the
+    /// surcharge) and the sales point.
+    /// </summary>
+    public static void Rows(Form1 form, IEnumerable<Dictionary<string, object>> bookings, Func<string, string> flightNo)
+    {
+        var rows = Ui.Rows(form);
+        var expected = bookings.SelectMany(b => Ui.Items(b, "passengers").Select(p => new { b, p })).ToList();
+        Xunit.Assert.Equal(expected.Count, rows.Count);
+        for (int i = 0; i < rows.Count; i++)
+        {
+            var b = expected[i].b; var p = expected[i].p; var row = rows[i];
+            Xunit.Assert.Equal(new[] { "Card", (string)b["pnr"], (string)p["ticket"], (string)p["title"], p["first"] + " " + p["last"] }, row.Take(5));
+            int slot = 5;
+            foreach (var f in Ui.Items(b, "flights"))
+            {
+                Xunit.Assert.Equal(new[] { flightNo((string)f["no"]), (string)f["date"], f["from"] + "/" + f["to"], f["dep"] + "/" + f["arr"] }, row.Skip(slot).Take(4));
+                slot += 4;
+            }
+            var fee = p.ContainsKey("fee") ? D(p["fee"]) : 0;
+            var amounts = new[] { D(p["fare"]), D(p["tax"]), D(p["surcharge"]) + fee, D(p["fare"]) + D(p["tax"]) + D(p["surcharge"]) + fee };
+            Xunit.Assert.Equal(amounts, row.Skip(21).Take(4).Select(a => decimal.Parse(a, System.Globalization.CultureInfo.InvariantCulture)));
+            Xunit.Assert.Equal((string)b["salesPoint"], row[25]);
+        }
+    }
+}

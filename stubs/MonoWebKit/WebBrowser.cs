@@ -91,9 +91,10 @@ namespace Mono.WebKit
         }
 
         internal void RaiseStarted(string url) { loadStarted?.Invoke(this, new LoadStartedEventArgs(url, "")); }
-        // IE exposes named forms as document.NAME; AngleSharp does not.
-        const string Shim = "(function(){var f=document.forms;for(var i=0;i<f.length;i++){var n=f[i].getAttribute('name');" +
-            "if(n&&!(n in document))(function(x){Object.defineProperty(document,n,{configurable:true,get:function(){return x;}});})(f[i]);}})();";
+        // IE exposes named forms as document.NAME and their named controls as form.NAME; AngleSharp does not.
+        const string Shim = "(function(){function d(o,n,x){if(n&&!(n in o))Object.defineProperty(o,n,{configurable:true,get:function(){return x;}});}" +
+            "var f=document.forms;for(var i=0;i<f.length;i++){d(document,f[i].getAttribute('name'),f[i]);" +
+            "for(var j=0;j<f[i].elements.length;j++)d(f[i],f[i].elements[j].getAttribute('name'),f[i].elements[j]);}})();";
         internal void RaiseFinished(ASD.IDocument doc)
         {
             Script.Run(this, doc, Shim, null);

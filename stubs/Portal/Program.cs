@@ -19,6 +19,8 @@ public class Passenger
     public decimal fare { get; set; }
     public decimal tax { get; set; }
     public decimal surcharge { get; set; }
+    /// <summary>A later charge on the same ticket (a change fee), billed in a row of its own.</summary>
+    public decimal fee { get; set; }
     public decimal total => fare + tax + surcharge;
 }
 
@@ -39,6 +41,8 @@ public class Booking
     public string pnr { get; set; }
     public int id { get; set; }
     public string status { get; set; } = "confirmed";
+    /// <summary>Page shape a portal shows for this booking, e.g. "hes" (IATI) or "reversed" (sold and reversed).</summary>
+    public string variant { get; set; } = "";
     public string salesPoint { get; set; }
     public string agency { get; set; }
     public string email { get; set; }
@@ -133,6 +137,8 @@ public static class Server
         Resp resp = system switch
         {
             "DUS" => Dus.Serve(r),
+            "IATI" => Iati.Serve(r),
+            "SNX" => Snx.Serve(r),
             _ => null
         } ?? new Resp { Status = 404, Body = "<html><head><title>404</title></head><body>Not found</body></html>" };
         Console.WriteLine($"{system} {r.Method} {ctx.Request.Url.PathAndQuery} -> {resp.Status}");
