@@ -33,6 +33,19 @@ static class Ui
         return form;
     }
 
+    /// <summary>Opens a portal session by filling the portal's own login form in the window's browser.</summary>
+    public static Form1 LogIn(string loginUrl, Action<HtmlDocument> fill, Form1 form = null)
+    {
+        form = form ?? Open();
+        form.webBrowser1.Navigate(loginUrl);
+        Pump(() => form.webBrowser1.Document?.All.GetElementsByName("PASSWORD").Count > 0);
+        fill(form.webBrowser1.Document);
+        Pump(() => form.webBrowser1.Url.AbsolutePath != "/index.jsp");
+        return form;
+    }
+
+    public static void Set(HtmlDocument doc, string name, string value) => doc.All.GetElementsByName(name)[0].SetAttribute("value", value);
+
     public static void Pump(Func<bool> done, int seconds = 60)
     {
         var end = DateTime.Now.AddSeconds(seconds);

@@ -73,6 +73,8 @@ public class Req
     public string Path, Method;
     public Dictionary<string, string> Form = new();
     public Account User;
+    /// <summary>What the portal remembers for this session, such as the booking last opened.</summary>
+    public Dictionary<string, string> State = new();
     public string Q(string name) => Ctx.Request.QueryString[name] ?? "";
     public string F(string name) => Form.TryGetValue(name, out var v) ? v : "";
 }
@@ -89,6 +91,7 @@ public static class Server
 {
     public static Data Db;
     static readonly Dictionary<string, Account> sessions = new();
+    static readonly Dictionary<string, Dictionary<string, string>> states = new();
     static readonly Random rnd = new();
 
     public static int Main(string[] args)
@@ -124,7 +127,7 @@ public static class Server
         var r = new Req { Ctx = ctx, Path = ctx.Request.Url.AbsolutePath, Method = ctx.Request.HttpMethod };
         var system = SystemOf(ctx.Request.Headers["X-Forwarded-Host"] ?? ctx.Request.Url.Host);
         var cookie = ctx.Request.Cookies["SESSION_" + system]?.Value;
-        if (cookie != null) sessions.TryGetValue(cookie, out r.User);
+        if (cookie != null && sessions.TryGetValue(cookie, out r.User)) r.State = states[cookie];
         if (ctx.Request.HasEntityBody)
         {
             var body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
@@ -139,6 +142,7 @@ public static class Server
             "DUS" => Dus.Serve(r),
             "IATI" => Iati.Serve(r),
             "SNX" => Snx.Serve(r),
+            "PGS" or "OHY" => Jsp.Serve(r, system),
             _ => null
         } ?? new Resp { Status = 404, Body = "<html><head><title>404</title></head><body>Not found</body></html>" };
         Console.WriteLine($"{system} {r.Method} {ctx.Request.Url.PathAndQuery} -> {resp.Status}");
@@ -162,6 +166,7 @@ public static class Server
     {
         var token = rnd.Next().ToString("x8") + rnd.Next().ToString("x8");
         sessions[token] = a;
+        states[token] = new();
         resp.SetCookie = token;
         return resp;
     }
