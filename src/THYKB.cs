@@ -1,24 +1,51 @@
-using System.Windows.Forms;
+using System.Collections.Generic;
 
 namespace VelvoDor
 {
-    public class THYKB
+    /// <summary>
+    /// The THY KolayBilet portal: the same login and ticket list as THY, but each ticket has a page
+    /// of its own, whose flight table gives the departure and arrival times, and an itinerary
+    /// receipt that THY_Parse reads (method 2).
+    /// </summary>
+    public class THYKB : THY
     {
-        private WebBrowser wb;
-        private Form1 FRM;
+        List<string[]> flightTimes = new List<string[]>();
 
-        public THYKB(Form1 frm1)
+        public THYKB(Form1 frm1) : base(frm1)
         {
-            FRM = frm1;
         }
 
-        public void init(WebBrowser wb1)
+        protected override void OpenTicket()
         {
-            wb = wb1;
+            FRM.ConnectionStatus(6);
+            wb.Navigate(FRM.TicketList[FRM.CurrentTicket].url);
         }
 
-        public void NewPage(string url)
+        /// <summary>The ticket's page: keeps its flight times and asks for its receipt.</summary>
+        protected override void TicketPage()
         {
+            flightTimes = parser.KB_getFlightsFromHTML();
+            parser.InjectJavascript();
+            parser.CallJavascript(wbDoc.GetElementById("receipt").GetAttribute("href"), 2);
+        }
+
+        /// <summary>The receipt gives no arrival time, so both times come from the ticket page's table.</summary>
+        protected override void Received(Form1.Rezervasyon rez)
+        {
+            for (int i = 0; i < rez.ucuslar.Count; i++)
+            {
+                foreach (string[] flight in flightTimes)
+                {
+                    if (flight[0] == rez.ucuslar[i].ucus_no)
+                    {
+                        Form1.Ucus_Struct ucus = rez.ucuslar[i];
+                        ucus.kalkis_saati = flight[1];
+                        ucus.varis_saati = flight[2];
+                        rez.ucuslar[i] = ucus;
+                    }
+                }
+            }
+            base.Received(rez);
         }
     }
 }
