@@ -1,23 +1,9 @@
-using System.Windows.Forms;
-
 namespace VelvoDor
 {
-    public class CRN
+    /// <summary>The CRN agency portal, whose pages are those AgencyPortal reads.</summary>
+    public class CRN : AgencyPortal
     {
-        private WebBrowser wb;
-        private Form1 FRM;
-
-        public CRN(Form1 frm1)
-        {
-            FRM = frm1;
-        }
-
-        public void init(WebBrowser wb1)
-        {
-            wb = wb1;
-        }
-
-        public void NewPage(string url)
+        public CRN(Form1 frm1) : base(frm1)
         {
         }
     }

@@ -1,23 +1,9 @@
-using System.Windows.Forms;
-
 namespace VelvoDor
 {
-    public class GTS
+    /// <summary>The GTS agency portal, whose pages are those AgencyPortal reads.</summary>
+    public class GTS : AgencyPortal
     {
-        private WebBrowser wb;
-        private Form1 FRM;
-
-        public GTS(Form1 frm1)
-        {
-            FRM = frm1;
-        }
-
-        public void init(WebBrowser wb1)
-        {
-            wb = wb1;
-        }
-
-        public void NewPage(string url)
+        public GTS(Form1 frm1) : base(frm1)
         {
         }
     }

@@ -144,6 +144,7 @@ public static class Server
             "SNX" => Snx.Serve(r),
             "PGS" or "OHY" => Jsp.Serve(r, system),
             "THY" or "THYKB" => Thy.Serve(r, system),
+            "GTS" or "CRN" or "ATR" => Agency.Serve(r, system),
             _ => null
         } ?? new Resp { Status = 404, Body = "<html><head><title>404</title></head><body>Not found</body></html>" };
         Console.WriteLine($"{system} {r.Method} {ctx.Request.Url.PathAndQuery} -> {resp.Status}");
