@@ -4,16 +4,17 @@ using System.Windows.Forms;
 namespace VelvoDor
 {
     /// <summary>
-    /// The staged page machine that the GTS, CRN and ATR handlers share, as their agency portals
-    /// have the same pages: the login, the day's booking list and one page per booking. NewPage
-    /// maps the page path to Stage and ProcessPage acts on the document. Bookings are opened by
-    /// CurrentRez; CurrentTicket counts passengers, with an empty ticket added per extra passenger.
+    /// The staged page machine that the GTS, CRN, ATR, THY and THYKB handlers share, as their
+    /// agency portals have the same login, the same list of the day's bookings and one page per
+    /// booking. NewPage maps the page path to Stage and ProcessPage acts on the document. Bookings
+    /// are opened by CurrentRez; CurrentTicket counts passengers, with an empty ticket added per
+    /// extra passenger.
     /// </summary>
     public abstract class AgencyPortal
     {
-        WebBrowser wb;
-        HtmlDocument wbDoc;
-        Form1 FRM;
+        protected WebBrowser wb;
+        protected HtmlDocument wbDoc;
+        protected Form1 FRM;
         int Stage = 0;
 
         protected AgencyPortal(Form1 frm1)
@@ -21,7 +22,7 @@ namespace VelvoDor
             FRM = frm1;
         }
 
-        public void init(WebBrowser wb1)
+        public virtual void init(WebBrowser wb1)
         {
             wb = wb1;
         }
@@ -78,7 +79,8 @@ namespace VelvoDor
                             continue;
                         Form1.Ticket_Struct ticket = new Form1.Ticket_Struct();
                         ticket.url = link.GetAttribute("href");
-                        ticket.pnr = link.InnerText;
+                        ticket.biletno = link.InnerText;
+                        ticket.pnr = link.GetAttribute("data-pnr");
                         ticket.status = Form1.TicketStatus.Card;
                         // A PNR typed in textPNR keeps only that booking.
                         if (FRM.textPNR.Text.Trim() == "" || ticket.pnr == FRM.textPNR.Text.Trim())
@@ -95,59 +97,77 @@ namespace VelvoDor
                     FRM.toolStripStatusLabel1.Text = FRM.TicketList.Count + " " + FRM.lang.fetch_info_res_count2;
                     FRM.NextRez();
                     if (FRM.inAction)
-                        wb.Navigate(FRM.TicketList[FRM.CurrentRez].url);
+                        OpenBooking();
                     break;
                 case 3:
-                    FRM.ConnectionStatus(6);
-                    Form1.Rezervasyon rez = new Form1.Rezervasyon();
-                    rez.pnr = FRM.TicketList[FRM.CurrentRez].pnr;
-                    rez.url = FRM.TicketList[FRM.CurrentRez].url;
-                    rez.satis_yeri = wbDoc.GetElementById("salesPoint").InnerText;
-                    Form1.Acente_Struct acente = new Form1.Acente_Struct();
-                    acente.ad = wbDoc.GetElementById("agency").InnerText;
-                    acente.email = wbDoc.GetElementById("email").InnerText;
-                    acente.telefon = wbDoc.GetElementById("phone").InnerText;
-                    rez.acente = acente;
-                    // Passenger rows: title, first name, surname, ticket, fare, tax, surcharge.
-                    foreach (HtmlElement row in Rows("passengers"))
-                    {
-                        HtmlElementCollection td = row.GetElementsByTagName("td");
-                        Form1.Yolcu_Struct yolcu = new Form1.Yolcu_Struct();
-                        yolcu.status = Form1.TicketStatus.Card;
-                        yolcu.cinsiyet = FRM.ConvertGender(td[0].InnerText);
-                        yolcu.ad = td[1].InnerText;
-                        yolcu.soyad = td[2].InnerText;
-                        yolcu.bilet_no = td[3].InnerText;
-                        yolcu.ucret = FRM.EvalPriceExp(td[4].InnerText);
-                        yolcu.vergi = FRM.EvalPriceExp(td[5].InnerText);
-                        yolcu.surcharge = FRM.EvalPriceExp(td[6].InnerText);
-                        yolcu.fiyat = FRM.EvalPriceExp(yolcu.ucret + "\n" + yolcu.vergi + "\n" + yolcu.surcharge);
-                        rez.yolcular.Add(yolcu);
-                        FRM.CurrentTicket++;
-                        if (rez.yolcular.Count > 1)
-                            FRM.TicketList.Add(new Form1.Ticket_Struct());
-                    }
-                    // Flight rows: number, from, to, date, departure, arrival.
-                    foreach (HtmlElement row in Rows("flights"))
-                    {
-                        HtmlElementCollection td = row.GetElementsByTagName("td");
-                        Form1.Ucus_Struct ucus = new Form1.Ucus_Struct();
-                        ucus.ucus_no = td[0].InnerText;
-                        ucus.kalkis_yeri = td[1].InnerText;
-                        ucus.varis_yeri = td[2].InnerText;
-                        ucus.tarih = td[3].InnerText;
-                        ucus.kalkis_saati = td[4].InnerText;
-                        ucus.varis_saati = td[5].InnerText;
-                        rez.ucuslar.Add(ucus);
-                    }
-                    FRM.Rezervasyonlar.Add(rez);
-                    FRM.AddReztoList(rez);
-                    FRM.CurrentRez++;
-                    FRM.NextRez();
-                    if (FRM.inAction)
-                        wb.Navigate(FRM.TicketList[FRM.CurrentRez].url);
+                    BookingPage();
                     break;
             }
+        }
+
+        /// <summary>Opens the booking at CurrentRez.</summary>
+        protected virtual void OpenBooking()
+        {
+            FRM.ConnectionStatus(6);
+            wb.Navigate(FRM.TicketList[FRM.CurrentRez].url);
+        }
+
+        /// <summary>Reads the booking page into a reservation.</summary>
+        protected virtual void BookingPage()
+        {
+            Form1.Rezervasyon rez = new Form1.Rezervasyon();
+            rez.pnr = FRM.TicketList[FRM.CurrentRez].pnr;
+            rez.url = FRM.TicketList[FRM.CurrentRez].url;
+            rez.satis_yeri = wbDoc.GetElementById("salesPoint").InnerText;
+            Form1.Acente_Struct acente = new Form1.Acente_Struct();
+            acente.ad = wbDoc.GetElementById("agency").InnerText;
+            acente.email = wbDoc.GetElementById("email").InnerText;
+            acente.telefon = wbDoc.GetElementById("phone").InnerText;
+            rez.acente = acente;
+            // Passenger rows: title, first name, surname, ticket, fare, tax, surcharge.
+            foreach (HtmlElement row in Rows("passengers"))
+            {
+                HtmlElementCollection td = row.GetElementsByTagName("td");
+                Form1.Yolcu_Struct yolcu = new Form1.Yolcu_Struct();
+                yolcu.status = Form1.TicketStatus.Card;
+                yolcu.cinsiyet = FRM.ConvertGender(td[0].InnerText);
+                yolcu.ad = td[1].InnerText;
+                yolcu.soyad = td[2].InnerText;
+                yolcu.bilet_no = td[3].InnerText;
+                yolcu.ucret = FRM.EvalPriceExp(td[4].InnerText);
+                yolcu.vergi = FRM.EvalPriceExp(td[5].InnerText);
+                yolcu.surcharge = FRM.EvalPriceExp(td[6].InnerText);
+                yolcu.fiyat = FRM.EvalPriceExp(yolcu.ucret + "\n" + yolcu.vergi + "\n" + yolcu.surcharge);
+                rez.yolcular.Add(yolcu);
+                FRM.CurrentTicket++;
+                if (rez.yolcular.Count > 1)
+                    FRM.TicketList.Add(new Form1.Ticket_Struct());
+            }
+            // Flight rows: number, from, to, date, departure, arrival.
+            foreach (HtmlElement row in Rows("flights"))
+            {
+                HtmlElementCollection td = row.GetElementsByTagName("td");
+                Form1.Ucus_Struct ucus = new Form1.Ucus_Struct();
+                ucus.ucus_no = td[0].InnerText;
+                ucus.kalkis_yeri = td[1].InnerText;
+                ucus.varis_yeri = td[2].InnerText;
+                ucus.tarih = td[3].InnerText;
+                ucus.kalkis_saati = td[4].InnerText;
+                ucus.varis_saati = td[5].InnerText;
+                rez.ucuslar.Add(ucus);
+            }
+            Add(rez);
+        }
+
+        /// <summary>Adds the reservation and its rows, then opens the next booking or ends the run.</summary>
+        protected void Add(Form1.Rezervasyon rez)
+        {
+            FRM.Rezervasyonlar.Add(rez);
+            FRM.AddReztoList(rez);
+            FRM.CurrentRez++;
+            FRM.NextRez();
+            if (FRM.inAction)
+                OpenBooking();
         }
 
         /// <summary>The body rows of the table with this id.</summary>

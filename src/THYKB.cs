@@ -15,14 +15,14 @@ namespace VelvoDor
         {
         }
 
-        protected override void OpenTicket()
+        protected override void OpenBooking()
         {
             FRM.ConnectionStatus(6);
-            wb.Navigate(FRM.TicketList[FRM.CurrentTicket].url);
+            wb.Navigate(FRM.TicketList[FRM.CurrentRez].url);
         }
 
         /// <summary>The ticket's page: keeps its flight times and asks for its receipt.</summary>
-        protected override void TicketPage()
+        protected override void BookingPage()
         {
             flightTimes = parser.KB_getFlightsFromHTML();
             parser.InjectJavascript();

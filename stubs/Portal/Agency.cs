@@ -1,5 +1,5 @@
 // Portal replacement (stubs/): the GTS, CRN and ATR agency pages, in the shapes that
-// src/AgencyPortal.cs reads (the same for the three).
+// src/AgencyPortal.cs reads (the same for the three); THY and THYKB share the login and home.
 using System.Text;
 using static Portal.Server;
 
@@ -28,7 +28,7 @@ public static class Agency
             case "/bookings":
                 var sb = new StringBuilder("<table><tbody>\n");
                 foreach (var b in Server.Bookings(system, Day(r.Q("date")), Day(r.Q("date"))))
-                    sb.Append($"<tr><td><a class=\"booking\" href=\"/booking?id={b.id}\">{b.pnr}</a></td><td>{E(b.passengers[0].last)}</td></tr>\n");
+                    sb.Append($"<tr><td><a class=\"booking\" data-pnr=\"{b.pnr}\" href=\"/booking?id={b.id}\">{b.pnr}</a></td><td>{E(b.passengers[0].last)}</td></tr>\n");
                 return Resp.Html(Page("Bookings", sb.Append("</tbody></table>").ToString()));
             case "/booking":
                 var k = Db.bookings.FirstOrDefault(x => x.system == system && x.id.ToString() == r.Q("id"));

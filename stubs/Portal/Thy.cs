@@ -1,6 +1,6 @@
-// Portal replacement (stubs/): the THY (QuickRes) and THY KolayBilet pages, and the ticket texts
-// in the layouts src/THY_Parse.cs reads: colon labels, dashed sections, CPN lines, fare and tax
-// lines and "SURNAME/FIRST TITLE" names.
+// Portal replacement (stubs/): the THY (QuickRes) and THY KolayBilet pages (login and home as in
+// Agency.cs), their ticket lists and the ticket texts in the layouts src/THY_Parse.cs reads: colon
+// labels, dashed sections, CPN lines, fare and tax lines and "SURNAME/FIRST TITLE" names.
 using System.Globalization;
 using System.Text;
 using System.Text.Json;
@@ -14,45 +14,30 @@ public static class Thy
 
     public static Resp Serve(Req r, string system)
     {
-        if (r.Path == "/login")
-            return LoginPage(r, system);
-        if (r.User == null)
-            return Resp.Redirect("/login");
+        if (r.Path == "/login" || r.User == null)
+            return Agency.Serve(r, system);
         var kb = system == "THYKB";
         var ticket = Tickets(system).FirstOrDefault(t => t.p.ticket == r.Q("no"));
         switch (r.Path)
         {
-            case "/home":
-                return Resp.Html(Page(system, "<h1>Hoş geldiniz " + E(r.User.user) + "</h1>"));
-            case "/tickets":
+            case "/bookings":
                 var day = Day(r.Q("date"));
                 var sb = new StringBuilder("<table><tbody>\n");
                 foreach (var (b, p) in Tickets(system).Where(t => t.b.Day == day))
-                    sb.Append($"<tr><td><a class=\"ticket\" data-pnr=\"{b.pnr}\" href=\"/{(kb ? "ticket" : "quickres")}?no={p.ticket}\">{p.ticket}</a></td><td>{b.pnr}</td><td>{E(p.last)}/{E(p.first)}</td></tr>\n");
+                    sb.Append($"<tr><td><a class=\"booking\" data-pnr=\"{b.pnr}\" href=\"/{(kb ? "booking" : "quickres")}?no={p.ticket}\">{p.ticket}</a></td><td>{b.pnr}</td><td>{E(p.last)}/{E(p.first)}</td></tr>\n");
                 return Resp.Html(Page("Biletler", sb.Append("</tbody></table>").ToString()));
             case "/quickres" when !kb && ticket.b != null:
                 return new Resp { ContentType = "application/json", Body = JsonSerializer.Serialize(new { apiResponse = new { logLines = Electronic(ticket.b, ticket.p) } }) };
-            case "/ticket" when kb && ticket.b != null:
+            case "/booking" when kb && ticket.b != null:
                 return Resp.Html(Page("Bilet " + ticket.p.ticket, TicketPage(ticket.b, ticket.p)));
             case "/receipt" when kb && ticket.b != null:
                 return Resp.Html("<pre>" + E(Receipt(ticket.b, ticket.p)) + "</pre>");
         }
-        return null;
+        return Agency.Serve(r, system);
     }
 
     static IEnumerable<(Booking b, Passenger p)> Tickets(string system) =>
         Db.bookings.Where(b => b.system == system).SelectMany(b => b.passengers.Select(p => (b, p)));
-
-    static Resp LoginPage(Req r, string system)
-    {
-        if (r.Method == "POST")
-        {
-            var a = Login(system, x => x.user == r.F("sonicCode") && x.password == r.F("sonicPassword") && x.agentId == r.F("cityCode"));
-            return a == null ? Resp.Redirect("/login?login=failed") : Open(a, Resp.Redirect("/home"));
-        }
-        return Resp.Html(Page(system + " Acente", "<form method=\"post\" action=\"/login\">\n<input id=\"sonicCode\" name=\"sonicCode\">\n<input id=\"sonicPassword\" name=\"sonicPassword\" type=\"password\">\n" +
-            "<input id=\"cityCode\" name=\"cityCode\">\n<button id=\"loginBtn\" type=\"submit\">Giriş</button>\n</form>"));
-    }
 
     /// <summary>"SURNAME/FIRST TITLE": children are MSTR, infants MISS with the INF marker.</summary>
     static string PaxName(Passenger p) => p.last + "/" + p.first + " " + (p.title == "CHD" ? "MSTR" : p.title == "INF" ? "MISS INF" : p.title);
