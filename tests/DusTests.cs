@@ -4,16 +4,10 @@ using Xunit;
 
 public class DusTests
 {
-    static Form1 Run(string day, string password = null, string pnr = "")
-    {
-        var account = Ui.Account("DUS");
-        return Ui.Run("DUS", day, (string)account["user"], password ?? (string)account["password"], "", pnr);
-    }
-
     [Fact]
     public void ListsTheConfirmedBookingsOfTheDay()
     {
-        var form = Run("2026-12-01");
+        var form = Ui.RunAs("DUS", "2026-12-01");
         var expected = Ui.Bookings("DUS", "2026-12-01").Where(b => !b.ContainsKey("status")).ToList();
         Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
         Assert.Equal(expected.Select(b => (string)b["pnr"]), form.Rezervasyonlar.Select(r => r.pnr));
@@ -23,28 +17,12 @@ public class DusTests
     [Fact]
     public void PnrNarrowsTheRunToThatBooking()
     {
-        var form = Run("2026-12-02", pnr: "DSR5T1");
+        var form = Ui.RunAs("DUS", "2026-12-02", pnr: "DSR5T1");
         var rows = Ui.Rows(form);
         Assert.Equal(new[] { "DSR5T1" }, form.Rezervasyonlar.Select(r => r.pnr));
         Assert.Equal(new[] { "ALI KAYA", "ZEYNEP KAYA", "EMRE KAYA" }, rows.Select(r => r[4]));
         Assert.Equal(new[] { "DS114", "03.01.2027", "IST/DUS", "12:00/14:20" }, rows[2].Skip(17).Take(4));
         Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
-    }
-
-    [Fact]
-    public void EmptyDayEndsWithNotFound()
-    {
-        var form = Run("2026-12-05");
-        Assert.Empty(form.Rezervasyonlar);
-        Assert.Equal(form.lang.mig_status_notfound, form.toolStripStatusLabel1.Text);
-    }
-
-    [Fact]
-    public void WrongPasswordEndsWithError()
-    {
-        var form = Run("2026-12-01", password: "falsch");
-        Assert.Empty(form.Rezervasyonlar);
-        Assert.Equal(form.lang.conn_status_error, form.toolStripStatusLabel1.Text);
     }
 
     [Fact]

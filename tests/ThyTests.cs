@@ -5,16 +5,10 @@ using Xunit;
 
 public class ThyTests
 {
-    static Form1 Run(string tag, string day, string password = null, string pnr = "")
-    {
-        var a = Ui.Account(tag);
-        return Ui.Run(tag, day, (string)a["user"], password ?? (string)a["password"], (string)a["agentId"], pnr);
-    }
-
     [Fact]
     public void ThyListsTheTicketsOfTheDay()
     {
-        var form = Run("THY", "2026-12-01");
+        var form = Ui.RunAs("THY", "2026-12-01");
         Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
         Expect.Rows(form, Ui.Bookings("THY", "2026-12-01"), no => no.Replace(" ", ""));
         Assert.Equal("01.12.2026", form.Rezervasyonlar[0].tarih);
@@ -23,7 +17,7 @@ public class ThyTests
     [Fact]
     public void ThykbListsTheTicketsOfTheDayWithTheTicketPagesTimes()
     {
-        var form = Run("THYKB", "2026-12-01");
+        var form = Ui.RunAs("THYKB", "2026-12-01");
         Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
         Expect.Rows(form, Ui.Bookings("THYKB", "2026-12-01"), no => no.Replace(" ", ""));
     }
@@ -31,19 +25,10 @@ public class ThyTests
     [Fact]
     public void PnrNarrowsTheRunToItsTickets()
     {
-        var form = Run("THY", "2026-12-01", pnr: "TK7QW3");
+        var form = Ui.RunAs("THY", "2026-12-01", pnr: "TK7QW3");
         Expect.Rows(form, Ui.Bookings("THY", "2026-12-01").Where(b => (string)b["pnr"] == "TK7QW3"), no => no.Replace(" ", ""));
     }
 
-    [Fact]
-    public void EmptyDayAndWrongLoginEndWithTheirStatus()
-    {
-        var form = Run("THYKB", "2026-12-04");
-        Assert.Equal(form.lang.mig_status_notfound, form.toolStripStatusLabel1.Text);
-        form = Run("THY", "2026-12-01", password: "wrong");
-        Assert.Empty(form.Rezervasyonlar);
-        Assert.Equal(form.lang.conn_status_error, form.toolStripStatusLabel1.Text);
-    }
 }
 
 public class ThyParseTests

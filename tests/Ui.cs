@@ -18,6 +18,13 @@ static class Ui
         return form;
     }
 
+    /// <summary>A run with the sample file's account of the system; another password where given.</summary>
+    public static Form1 RunAs(string tag, string day, string password = null, string pnr = "")
+    {
+        var a = Account(tag);
+        return Run(tag, day, (string)a["user"], password ?? (string)a["password"], (string)a["agentId"], pnr);
+    }
+
     /// <summary>Fills the boxes, presses Start and waits for the run to end.</summary>
     public static Form1 Run(string tag, string day, string user, string password, string agentId = "", string pnr = "", Form1 form = null)
     {
