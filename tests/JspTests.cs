@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class JspTests
 {
-    static Form1 Pgs(string password = null) => Ui.LogIn("https://agency.flypgs.com/index.jsp", doc =>
+    static Form1 Pgs(string password = null, Form1 form = null) => Ui.LogIn("https://agency.flypgs.com/index.jsp", doc =>
     {
         var a = Ui.Account("PGS");
         Ui.Set(doc, "USERNAME", (string)a["user"]);
@@ -18,7 +18,7 @@ public class JspTests
         Ui.Set(doc, "OTP_INPUT", (string)a["agentId"]);
         doc.InvokeScript("getSrCode");
         doc.InvokeScript("logon");
-    });
+    }, form);
 
     static Form1 Ohy(string password = null, Form1 form = null) => Ui.LogIn("https://acente.onurair.com/index.jsp", doc =>
     {
@@ -70,13 +70,15 @@ public class JspTests
     }
 
     /// <summary>A run started without a session shows the login page; a wrong login typed there ends on the error page.</summary>
-    [Fact]
-    public void WrongLoginOnTheLoginPageEndsWithError()
+    [Theory]
+    [InlineData("PGS")]
+    [InlineData("OHY")]
+    public void WrongLoginOnTheLoginPageEndsWithError(string tag)
     {
         var form = Ui.Open();
-        form.comboAirline.Text = "OHY";
+        form.comboAirline.Text = tag;
         form.btnStart.PerformClick();
-        Ohy("wrong", form);
+        if (tag == "PGS") Pgs("wrong", form); else Ohy("wrong", form);
         Ui.Pump(() => !form.inAction);
         Assert.False(form.inAction);
         Assert.Equal(form.lang.conn_status_error, form.toolStripStatusLabel1.Text);
