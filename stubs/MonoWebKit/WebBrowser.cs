@@ -155,8 +155,10 @@ namespace Mono.WebKit
         public bool Back() { throw T.NS(); }
         public bool Forward() { throw T.NS(); }
         public void Home() { throw T.NS(); }
-        public void Reload() { Reload(ReloadOption.None); }
-        public void Reload(ReloadOption option) { if (b.Current != null) b.Start(b.Current.Url); }
+        // Mono's Control.OnEnabledChanged calls WebBrowser.Refresh(), which lands here, each time a
+        // modal dialog disables or enables the form; a renderer would only repaint, so no reload.
+        public void Reload() { }
+        public void Reload(ReloadOption option) { }
         public void Stop() { }
         public void Go(int index) { throw T.NS(); }
         public void Go(int index, bool relative) { throw T.NS(); }
