@@ -305,20 +305,23 @@ namespace VelvoDor
                             try
                             {
                                 // Cells 5, 7 and 12 are joined by newlines and summed by
-                                // EvalPriceExp; on failure surcharge keeps its previous value.
+                                // EvalPriceExp; on failure surcharge is taken as zero.
                                 tmp_biletstruct.surcharge = FRM.EvalPriceExp(tdcollections[5].InnerText.Trim() + "\n" + tdcollections[7].InnerText.Trim() + "\n" + tdcollections[12].InnerText.Trim());
                             }
                             catch (Exception)
                             {
+                                tmp_biletstruct.surcharge = "0.00";
                             }
                             // Toplam fiyat
                             try
                             {
-                                // Cell 13 is the row total, also evaluated through EvalPriceExp.
+                                // Cell 13 is the row total, also evaluated through EvalPriceExp; a
+                                // total that cannot be read is taken as zero.
                                 tmp_biletstruct.fiyat = FRM.EvalPriceExp(tdcollections[13].InnerText);
                             }
                             catch (Exception)
                             {
+                                tmp_biletstruct.fiyat = "0.00";
                             }
 
                             // son olarak secondary Table bilgilerini almaya calisiyor
@@ -672,8 +675,9 @@ namespace VelvoDor
         }
 
         /// <summary>
-        /// Keeps only the tickets whose pnr equals pnr_text exactly and sets RezCount to the number
-        /// of tickets kept. tempTicketList is used as scratch space and is empty again afterwards.
+        /// Keeps only the tickets whose pnr equals pnr_text exactly and sets RezCount to 1, the one
+        /// reservation kept, when any ticket matched. tempTicketList is used as scratch space and
+        /// is empty again afterwards.
         /// </summary>
         private void getsinglePNR_Tickets(string pnr_text)
         {
@@ -684,7 +688,7 @@ namespace VelvoDor
             {
                 if (item.pnr == pnr_text)
                 {
-                    FRM.RezCount++;
+                    FRM.RezCount = 1;
                     FRM.tempTicketList.Add(item);
                 }
             }

@@ -247,8 +247,8 @@ namespace VelvoDor
                             HtmlElementCollection what123 = element1.GetElementsByTagName("td");
 
                             // Cell positions are fixed: 3 is the ticket number, 4 plus 13 the
-                            // fare, 5 to 8 the taxes, 12 the surcharge, 15 the total. If a cell
-                            // fails, the matching field keeps its default.
+                            // fare, 5 to 8 the taxes, 12 the surcharge, 15 the total. If an amount
+                            // cannot be read, the matching field is taken as zero.
                             temp_ticket.biletno = what123[3].InnerText;
 
                             try
@@ -267,7 +267,7 @@ namespace VelvoDor
                                 // evaluates them as one expression.
                                 temp_ticket.ucret = FRM.EvalPriceExp(what123[4].InnerText.Trim() + "\n" + what123[13].InnerText.Trim()).ToString();
                             }
-                            catch (Exception e) { }
+                            catch (Exception e) { temp_ticket.ucret = "0.00"; }
 
                             try
                             {
@@ -276,20 +276,20 @@ namespace VelvoDor
                                                         what123[7].InnerText.Trim() + "\n" + what123[8].InnerText.Trim()).ToString();
 
                             }
-                            catch (Exception e) { }
+                            catch (Exception e) { temp_ticket.vergi = "0.00"; }
                             
                             try
                             {
                                 temp_ticket.surcharge = FRM.EvalPriceExp(
                                                         what123[12].InnerText.Trim()).ToString();
                             }
-                            catch (Exception e) { }
+                            catch (Exception e) { temp_ticket.surcharge = "0.00"; }
 
                             try
                             {
                                 temp_ticket.fiyat = FRM.EvalPriceExp(what123[15].InnerText);
                             }
-                            catch (Exception e) { }
+                            catch (Exception e) { temp_ticket.fiyat = "0.00"; }
 
 
                             try
@@ -394,22 +394,23 @@ namespace VelvoDor
                         tempA.surcharge = outputList[i][8];
                         tempA.fiyat = outputList[i][9];
 
-                        // Tickets with a zero total are dropped. RezCount goes up only when the
-                        // PNR differs from the previously added ticket, so it counts reservations
-                        // on the assumption that tickets of one PNR are adjacent.
+                        // Tickets with a zero total are dropped. RezCount goes up for the first
+                        // ticket and when the PNR differs from the previously added ticket, so it
+                        // counts reservations on the assumption that tickets of one PNR are
+                        // adjacent.
                         if(float.Parse(tempA.fiyat) != 0)
                         {
                             try
                             {
-                                if (FRM.TicketList.Count > 0 && FRM.TicketList[FRM.TicketList.Count - 1].pnr != tempA.pnr)
+                                if (FRM.TicketList.Count == 0 || FRM.TicketList[FRM.TicketList.Count - 1].pnr != tempA.pnr)
                                 {
                                     FRM.RezCount++;
                                 }
                             }
                             catch (Exception e)
                             {
-                                // On an empty list the Count check is false, so this path is
-                                // reached only if the comparison throws.
+                                // The Count check guards the index, so this path is reached
+                                // only if the comparison throws.
                                 FRM.RezCount++;
                             }
                             FRM.TicketList.Add(tempA);
@@ -620,8 +621,8 @@ namespace VelvoDor
 
         /// <summary>
         /// Keeps only the tickets of the given PNR, using FRM.tempTicketList as scratch space,
-        /// which is emptied again afterwards. RezCount ends up as the number of tickets that
-        /// matched.
+        /// which is emptied again afterwards. RezCount ends up as 1, the one reservation kept,
+        /// when any ticket matched.
         /// </summary>
         private void getsinglePNR_Tickets(string pnr_text)
         {
@@ -631,7 +632,7 @@ namespace VelvoDor
             {
                 if (item.pnr == pnr_text)
                 {
-                    FRM.RezCount++;
+                    FRM.RezCount = 1;
                     FRM.tempTicketList.Add(item);
                 }
             }

@@ -823,8 +823,8 @@ namespace VelvoDor
             return new string[] { contact, phone, email, seller };
         }
         /// <summary>
-        /// Keeps only tickets whose PNR equals pnr_text, and sets RezCount to the number of those
-        /// tickets, not the number of PNRs.
+        /// Keeps only tickets whose PNR equals pnr_text, and sets RezCount to 1, the one
+        /// reservation kept, when any ticket matched.
         /// </summary>
         private void getsinglePNR_Tickets(string pnr_text)
         {
@@ -834,7 +834,7 @@ namespace VelvoDor
             {
                 if (ticket.pnr == pnr_text)
                 {
-                    FRM.RezCount++;
+                    FRM.RezCount = 1;
                     FRM.tempTicketList.Add(ticket);
                 }
             }

@@ -290,9 +290,9 @@ xhttp.onreadystatechange = function() {
             decimal toplam = 0;
             decimal yas = 0;
             // The greedy ".*" makes each match run to the last decimal on its line, and the amount
-            // is read from the text after the first colon, so a line must hold exactly one colon
-            // followed by one number. Any parse failure stops the loop, leaving only the amounts
-            // already added.
+            // is the first decimal in the text after the first colon, so a currency code before
+            // it is skipped. Any parse failure stops the loop, leaving only the amounts already
+            // added.
             string reg = @"TAXES(?:.*)(\d+.\d+)";
             Match m = Regex.Match(ticketText, reg);
 
@@ -300,7 +300,7 @@ xhttp.onreadystatechange = function() {
             {
                 while (m.Success)
                 {
-                    string novergiler = m.Value.Split(':')[1];
+                    string novergiler = Regex.Match(m.Value.Split(':')[1], @"\d+.\d+").Value;
                     yas = decimal.Parse(novergiler, CultureInfo.InvariantCulture);
 
                     toplam += yas;
@@ -324,11 +324,15 @@ xhttp.onreadystatechange = function() {
                 if (PAX_NAME != "")
                 {
                     string[] str = PAX_NAME.Split(' ');
-                    // The name is expected as "SURNAME/FIRSTNAME TITLE". A missing slash or title
+                    // The name is expected as "SURNAME/FIRSTNAMES TITLE", where the title is the
+                    // last word or the one before a closing "INF". A missing slash or title
                     // throws, and the catch leaves the fields set before the error in place.
+                    int title = Math.Max(str.Length - 1, 1);
+                    if (title > 1 && str[title] == "INF") title--;
                     firstname = str[0].Split('/')[1];
+                    for (int i = 1; i < title; i++) firstname += " " + str[i];
                     lastname = str[0].Split('/')[0];
-                    gender = str[1];
+                    gender = str[title];
                     // Child titles are turned into "CHD", and an " INF" marker anywhere in the
                     // name turns a child into "INF".
                     if (gender == "MSTR" || gender == "MISS")
@@ -383,7 +387,7 @@ xhttp.onreadystatechange = function() {
         {
             // Line breaks become spaces and doubled spaces are collapsed before matching, so that
             // the name pattern can cross line breaks.
-            str = str.Trim().Replace("\n", " ").Replace("\r", " ").Replace("  ", " ").Replace("  ", "");
+            str = str.Trim().Replace("\n", " ").Replace("\r", " ").Replace("  ", " ").Replace("  ", " ");
             string PP = @"([A-Z]{2})\/";
             // The name is taken as a run of three or more capitals followed by at least seven
             // capitals or spaces.

@@ -28,7 +28,7 @@ public class JspTests
         doc.All.GetElementsByName("form1")[0].InvokeMember("submit");
     }, form);
 
-    /// <summary>PC4TR7's later fee is merged into its ticket, the reversed PC1ZX9 totals zero and is dropped, the optioned PC6OP3 is skipped.</summary>
+    /// <summary>PC4TR7's later fee is merged into its ticket, the reversed PC1ZX9 totals zero and PC5NP8's unreadable total counts as zero, so both are dropped; the optioned PC6OP3 is skipped.</summary>
     [Fact]
     public void PgsListsTheDaysTicketsMergedWithoutZeroTotalsOrOptions()
     {
@@ -59,13 +59,13 @@ public class JspTests
         Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
     }
 
-    /// <summary>OH5AB1's later fee is merged, the cancelled OH9CD2 is skipped, and the next day's OH7GH4 that the search includes is left out.</summary>
+    /// <summary>OH5AB1's later fee is merged, the cancelled OH9CD2 is skipped, OH6NP5's unreadable total counts as zero and is dropped, and the next day's OH7GH4 that the search includes is left out.</summary>
     [Fact]
     public void OhyListsTheDaysTicketsWithoutTheNextDay()
     {
         var form = Ui.Run("OHY", "2026-12-01", "", "", form: Ohy());
         Assert.Equal(form.lang.conn_status_completed, form.toolStripStatusLabel1.Text);
-        Expect.Rows(form, Ui.Bookings("OHY", "2026-12-01").Where(b => !b.ContainsKey("status")), no => no);
+        Expect.Rows(form, Ui.Bookings("OHY", "2026-12-01").Where(b => !b.ContainsKey("status") && !b.ContainsKey("variant")), no => no);
         Assert.Equal("+49221123456", form.Rezervasyonlar[0].acente.telefon);
     }
 

@@ -42,15 +42,15 @@ public class ThyParseTests
         return rez;
     }
 
-    /// <summary>A receipt's ISSUED BY over two lines, its TAXES lines summed, a MISS title with INF, and a flight line.</summary>
+    /// <summary>A receipt's ISSUED BY over two lines, its TAXES lines summed (one with a currency code), two given names before a MISS title with INF, and a flight line.</summary>
     [Fact]
     public void ReceiptRules()
     {
-        var rez = Parse("ITINERARY RECEIPT UPDATED\n-------------------------------\nPAX NAME: ERDEM/ADA MISS INF\nTICKET NUMBERS: 2350000000001\nPNR REFERENCE: AB12CD\n" +
+        var rez = Parse("ITINERARY RECEIPT UPDATED\n-------------------------------\nPAX NAME: ERDEM/ADA NUR MISS INF\nTICKET NUMBERS: 2350000000001\nPNR REFERENCE: AB12CD\n" +
             "ISSUED ON: 20261201 ISTANBUL\nISSUED BY: DE/SONNE REISEN\nKOELN\nYOLCU MAILI: a@b.de\n-------------------------------\nCPN FROM TO FLIGHT TIME STATUS DATE\n" +
-            "1 IST ADB TK2120 08:00 OK 05DEC26\n-------------------------------\nBASE FARE: TRY 100.00\nTAXES YQ: 10.25\nTAXES VQ: 5.50\nTAXES XY: 1.00\nTOTAL AMOUNT: TRY 116.75\nFORM OF PAYMENT: CASH\n");
+            "1 IST ADB TK2120 08:00 OK 05DEC26\n-------------------------------\nBASE FARE: TRY 100.00\nTAXES YQ: 10.25\nTAXES VQ: 5.50\nTAXES XY: TRY 1.00\nTOTAL AMOUNT: TRY 116.75\nFORM OF PAYMENT: CASH\n");
         var pax = rez.yolcular.Single();
-        Assert.Equal(new[] { "ADA", "ERDEM", "INF", "100.00", "16.75", "116.75" }, new[] { pax.ad, pax.soyad, pax.cinsiyet, pax.ucret, pax.vergi, pax.fiyat });
+        Assert.Equal(new[] { "ADA NUR", "ERDEM", "INF", "100.00", "16.75", "116.75" }, new[] { pax.ad, pax.soyad, pax.cinsiyet, pax.ucret, pax.vergi, pax.fiyat });
         Assert.Equal("DE / SONNE REISEN KOELN", rez.satis_yeri);
         Assert.Equal(new[] { "TK2120", "IST", "ADB", "05.12.2026", "08:00", "" }, new[] { rez.ucuslar[0].ucus_no, rez.ucuslar[0].kalkis_yeri, rez.ucuslar[0].varis_yeri, rez.ucuslar[0].tarih, rez.ucuslar[0].kalkis_saati, rez.ucuslar[0].varis_saati });
         Assert.Equal("01.12.2026", rez.tarih);

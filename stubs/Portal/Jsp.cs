@@ -101,7 +101,7 @@ public static class Jsp
         c[0] = "1"; c[1] = b.Day.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture) + " 10:15";
         c[2] = $"<a href=\"/RezvEdit.jsp?pnr={b.pnr}\">{b.pnr}</a>"; c[3] = $"ETKT ({p.ticket})";
         c[4] = Amount(fare); c[pgs ? 5 : 6] = Amount(tax); c[12] = Amount(surcharge);
-        c[pgs ? 15 : 13] = Amount(fare + tax + surcharge);
+        c[pgs ? 15 : 13] = b.variant == "unpriced" ? "-" : Amount(fare + tax + surcharge);
         string title = pgs ? p.title switch { "MR" => "Bay", "MRS" => "Bayan", "CHD" => "Çocuk", _ => "Bebek" } : p.title;
         sb.Append("<tr class=\"lightRow\">" + string.Concat(c.Select(x => "<td>" + x + "</td>")) + "</tr>\n");
         sb.Append($"<tr><td colspan=\"16\">{E(b.salesPoint)}: {(p.title == "CHD" ? "CHD" : p.title == "INF" ? "INF" : "ADT")}: {E(p.last)} {E(p.first)}\\{title}</td></tr>\n");

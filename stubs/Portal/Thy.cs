@@ -61,7 +61,7 @@ public static class Thy
         return sb.ToString();
     }
 
-    /// <summary>KolayBilet's ITINERARY RECEIPT UPDATED: flights with the departure time only, one TAXES line per tax.</summary>
+    /// <summary>KolayBilet's ITINERARY RECEIPT UPDATED: flights with the departure time only, one TAXES line per tax, the second with its currency.</summary>
     static string Receipt(Booking b, Passenger p)
     {
         var taxA = Math.Round(p.tax / 2, 2);
@@ -70,7 +70,7 @@ public static class Thy
         int n = 0;
         foreach (var f in b.flights)
             sb.Append($"{++n} {f.from} {f.to} {f.no.Replace(" ", "")} {f.dep} OK {D(f.date).ToString("ddMMMyy", CultureInfo.InvariantCulture).ToUpperInvariant()}\n");
-        sb.Append($"{Rule}\nBASE FARE: TRY {Amount(p.fare)}\nTAXES YQ: {Amount(taxA)}\nTAXES VQ: {Amount(p.tax - taxA)}\nTOTAL AMOUNT: TRY {Amount(p.fare + p.tax)}\nFORM OF PAYMENT: CASH\n");
+        sb.Append($"{Rule}\nBASE FARE: TRY {Amount(p.fare)}\nTAXES YQ: {Amount(taxA)}\nTAXES VQ: TRY {Amount(p.tax - taxA)}\nTOTAL AMOUNT: TRY {Amount(p.fare + p.tax)}\nFORM OF PAYMENT: CASH\n");
         return sb.ToString();
     }
 
