@@ -57,22 +57,22 @@ namespace VelvoDor
             switch (Stage)
             {
                 case -1:
-                    FRM.ConnectionStatus(1);
+                    FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                     FRM.Finish();
                     break;
                 case 0:
-                    FRM.ConnectionStatus(2);
+                    FRM.ConnectionStatus(Form1.ConnStatus.Login_);
                     wbDoc.GetElementById("username").SetAttribute("value", FRM.Aktarma.giris_kullanici_adi);
                     wbDoc.GetElementById("password").SetAttribute("value", FRM.Aktarma.giris_kullanici_sifre);
                     wbDoc.GetElementById("agentId").SetAttribute("value", FRM.Aktarma.giris_agent_id);
                     wbDoc.GetElementById("loginBtn").InvokeMember("click");
                     break;
                 case 1:
-                    FRM.ConnectionStatus(3);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenBookList_);
                     wb.Navigate(new Uri(wb.Url, "/bookings?date=" + Uri.EscapeDataString(FRM.Aktarma.str_tarih)));
                     break;
                 case 2:
-                    FRM.ConnectionStatus(4);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenInvList_);
                     foreach (HtmlElement link in wbDoc.GetElementsByTagName("a"))
                     {
                         if (link.GetAttribute("className") != "booking")
@@ -88,12 +88,12 @@ namespace VelvoDor
                     }
                     if (FRM.TicketList.Count == 0)
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                         break;
                     }
                     FRM.RezCount = FRM.TicketList.Count;
-                    FRM.ConnectionStatus(5);
+                    FRM.ConnectionStatus(Form1.ConnStatus.InitGetRez_);
                     FRM.toolStripStatusLabel1.Text = FRM.TicketList.Count + " " + FRM.lang.fetch_info_res_count2;
                     FRM.NextRez();
                     if (FRM.inAction)
@@ -108,7 +108,7 @@ namespace VelvoDor
         /// <summary>Opens the booking at CurrentRez.</summary>
         protected virtual void OpenBooking()
         {
-            FRM.ConnectionStatus(6);
+            FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
             wb.Navigate(FRM.TicketList[FRM.CurrentRez].url);
         }
 

@@ -59,7 +59,7 @@ namespace VelvoDor
 // Error
 //==============================================================================
                 case -1:
-                    FRM.ConnectionStatus(1);
+                    FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                     FRM.Finish();
                     break;
 
@@ -67,7 +67,7 @@ namespace VelvoDor
 // Login
 //==============================================================================
                 case 0:
-                    FRM.ConnectionStatus(2);
+                    FRM.ConnectionStatus(Form1.ConnStatus.Login_);
                     string linkAgent = wbDoc.GetElementById("HL_Agent").GetAttribute("href");
                     string Mesaj = wbDoc.GetElementById("ContentPlaceHolder1_LblMsg").InnerText;
                     if (linkAgent.Contains("Default.aspx?prcs=logout"))  //Login completed
@@ -102,7 +102,7 @@ namespace VelvoDor
                         else
                             if (Mesaj.Contains("Yanlış") || Mesaj.Contains("Geçersiz"))
                             {
-                                FRM.ConnectionStatus(1);
+                                FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                                 FRM.Finish();
                             }
                     }
@@ -112,12 +112,12 @@ namespace VelvoDor
 // Agent ticket
 //==============================================================================        
                 case 1:
-                    FRM.ConnectionStatus(3);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenBookList_);
                     wb.Navigate("https://www.dusair.de/PA_Bookings.aspx");
                     break;
 
                 case 2:
-                    FRM.ConnectionStatus(4);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenInvList_);
                     //Start Date
                     wbDoc.GetElementById("ContentPlaceHolder1_CL_BeginDate_TxtDate").SetAttribute("value", FRM.Aktarma.str_tarih);
                     //End Date
@@ -170,16 +170,16 @@ namespace VelvoDor
                             FRM.RezCount++;
                         }
                     }
-                    // When no booking link is found, the run ends with status 11. The Count check
-                    // also covers links that were found but left the list empty.
+                    // When no booking link is found, the run ends as not found (ErrInvList_). The
+                    // Count check also covers links that were found but left the list empty.
                     if (!bilet_bulundu)
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                     }
                     else if (FRM.TicketList.Count > 0)
                     {
-                        FRM.ConnectionStatus(5);
+                        FRM.ConnectionStatus(Form1.ConnStatus.InitGetRez_);
                         FRM.toolStripStatusLabel1.Text = FRM.TicketList.Count.ToString() + " " + FRM.lang.fetch_info_res_count2;
                         // NextRez decides whether work remains. Navigation happens only while
                         // inAction stays true.
@@ -189,13 +189,13 @@ namespace VelvoDor
                     }
                     else
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                     }
                     break;
 
                 case 4:
-                    FRM.ConnectionStatus(6);
+                    FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
                     Form1.Rezervasyon rez = new Form1.Rezervasyon();
                     HtmlElementCollection Tables = wbDoc.GetElementsByTagName("table");
                     // Assumes the page's first three tables are the booking header, the flight

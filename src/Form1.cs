@@ -19,7 +19,7 @@ namespace VelvoDor
             Card
         }
 
-        /// <summary>Named twins of the status codes that the handlers pass to ConnectionStatus.</summary>
+        /// <summary>The run statuses that the handlers pass to ConnectionStatus.</summary>
         public enum ConnStatus
         {
             StatError_ = 1,
@@ -184,23 +184,18 @@ namespace VelvoDor
                 handler.NewPage(e.Url.ToString());
         }
 
+        /// <summary>Shows the text of a run status in the status strip.</summary>
         public void ConnectionStatus(ConnStatus status)
-        {
-            ConnectionStatus((int)status);
-        }
-
-        /// <summary>Shows the text of a run status code in the status strip.</summary>
-        public void ConnectionStatus(int status)
         {
             switch (status)
             {
-                case 1: toolStripStatusLabel1.Text = lang.conn_status_error; break;
-                case 2: toolStripStatusLabel1.Text = lang.conn_status_connected; break;
-                case 3: toolStripStatusLabel1.Text = lang.conn_status_loggedin; break;
-                case 4: toolStripStatusLabel1.Text = lang.conn_status_searching; break;
-                case 5:
-                case 6: toolStripStatusLabel1.Text = lang.conn_status_downloading; break;
-                case 11: toolStripStatusLabel1.Text = lang.mig_status_notfound; break;
+                case ConnStatus.StatError_: toolStripStatusLabel1.Text = lang.conn_status_error; break;
+                case ConnStatus.Login_: toolStripStatusLabel1.Text = lang.conn_status_connected; break;
+                case ConnStatus.GenBookList_: toolStripStatusLabel1.Text = lang.conn_status_loggedin; break;
+                case ConnStatus.GenInvList_: toolStripStatusLabel1.Text = lang.conn_status_searching; break;
+                case ConnStatus.InitGetRez_:
+                case ConnStatus.ProrezInvent_: toolStripStatusLabel1.Text = lang.conn_status_downloading; break;
+                case ConnStatus.ErrInvList_: toolStripStatusLabel1.Text = lang.mig_status_notfound; break;
             }
         }
 

@@ -120,7 +120,7 @@ namespace VelvoDor
                 // message skips only the ticket being processed and moves on; any other message,
                 // or no message found, ends the whole run.
                 case -1:
-                    FRM.ConnectionStatus(1);
+                    FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                     HtmlElement tableError = null;
                     HtmlElementCollection imgElements = wbDoc.GetElementsByTagName("img");
                     string errMsg = "";
@@ -174,13 +174,13 @@ namespace VelvoDor
                     }
                     else
                     {
-                        FRM.ConnectionStatus(1);
+                        FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                         FRM.Finish();
                     }
                     break;
                 /*---------------------------------------- OHY GIRIS-ADIM 1 ---------------------------------------------------*/
                 case 0:
-                    FRM.ConnectionStatus(2);
+                    FRM.ConnectionStatus(Form1.ConnStatus.Login_);
                     // Login: fills the two fields of form1 from FRM.Aktarma and submits; any
                     // missing element is swallowed, so the page just stays as it is.
                     HtmlElement login = wbDoc.All.GetElementsByName("form1")[0];
@@ -201,14 +201,14 @@ namespace VelvoDor
                     break;
                 /*---------------------------------------- OHY GIRIS-ADIM 2 ---------------------------------------------------*/
                 case 1:
-                    FRM.ConnectionStatus(3);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenBookList_);
                     // Reaching the entry page means login succeeded; this request lands on the
                     // summary report with Stage still 1, which NewPage turns into 2.
                     wb.Navigate("https://acente.onurair.com/AllSalesRepSum.jsp?resetErrors=T");
                     break;
                 /*---------------------------------------- OHY GIRIS-ADIM 3 ---------------------------------------------------*/
                 case 2:
-                    FRM.ConnectionStatus(4);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenInvList_);
                     // The search end date is the day after the chosen date (so month and year roll
                     // over as needed), formatted dd/MM/yyyy to match str_tarih; rows from that
                     // extra day are filtered out in Stage 4.
@@ -240,11 +240,11 @@ namespace VelvoDor
 
                     }
 
-                    // With no report link there are no sales to read, so the run ends with status
-                    // 11.
+                    // With no report link there are no sales to read, so the run ends as not found
+                    // (ErrInvList_).
                     if (!divfound)
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                     }
 
@@ -447,10 +447,10 @@ namespace VelvoDor
                     }
 
                     // Starts the per-booking loop: the first ticket's url loads RezvEdit.jsp,
-                    // which becomes Stage 5. If nothing is left, the run ends with status 11.
+                    // which becomes Stage 5. If nothing is left, the run ends as not found (ErrInvList_).
                     if (FRM.TicketList.Count > 0)
                     {
-                        FRM.ConnectionStatus(5);
+                        FRM.ConnectionStatus(Form1.ConnStatus.InitGetRez_);
                         FRM.toolStripStatusLabel1.Text = FRM.TicketList.Count + " " + FRM.lang.fetch_info_res_count2;
                         FRM.NextRez();
                         if (FRM.inAction)
@@ -460,7 +460,7 @@ namespace VelvoDor
                     }
                     else
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                     }
                     break;
@@ -468,7 +468,7 @@ namespace VelvoDor
                 // Booking detail page: turns the run of consecutive tickets with this pnr into
                 // passengers, reads the flights, stores the booking, then opens the contact page.
                 case 5:
-                    FRM.ConnectionStatus(6);
+                    FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
                     Form1.Rezervasyon RezBilgileri = new Form1.Rezervasyon();
 
                     // bu sayede iptal edilmis rezervasyonlar list icerisinden siliniyor

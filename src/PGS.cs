@@ -87,7 +87,7 @@ namespace VelvoDor
             switch (Stage)
             {
                 case -1:
-                    FRM.ConnectionStatus(1);
+                    FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                     HtmlElement warning_node = null;
                     var imgElements = wbDoc.GetElementsByTagName("img");
                     var errorInfo = "";
@@ -132,14 +132,14 @@ namespace VelvoDor
                     }
                     else
                     {
-                        FRM.ConnectionStatus(1);
+                        FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                         FRM.Finish();
                     }
 
                 break;
                 case 0:
 
-                    FRM.ConnectionStatus(2);
+                    FRM.ConnectionStatus(Form1.ConnStatus.Login_);
 
                     HtmlElement inputWrapper = wbDoc.All.GetElementsByName("form1")[0];
                             if (inputWrapper.Name.ToLower() == "form1")
@@ -174,12 +174,12 @@ namespace VelvoDor
                             }
                     break;
                 case 1:
-                    FRM.ConnectionStatus(3);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenBookList_);
                     wb.Navigate("https://agency.flypgs.com/AllSalesRepSum.jsp?resetErrors=T");
 
                     break;
                 case 2:
-                    FRM.ConnectionStatus(4);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenInvList_);
 
                     var inputElements = wbDoc.Body.Document.GetElementsByTagName("input");
 
@@ -210,7 +210,7 @@ namespace VelvoDor
 
                     if (!clickme)
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
 
                     }
@@ -427,7 +427,7 @@ namespace VelvoDor
                     if (FRM.TicketList.Count > 0)
                     {
 
-                        FRM.ConnectionStatus(5); //TOTAL Tickets
+                        FRM.ConnectionStatus(Form1.ConnStatus.InitGetRez_); //TOTAL Tickets
                         FRM.toolStripStatusLabel1.Text = FRM.TicketList.Count.ToString() + " " + FRM.lang.fetch_info_res_count2;
 
                         FRM.NextRez();
@@ -437,12 +437,12 @@ namespace VelvoDor
                     }
                     else
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                     }
                 break;
                 case 5:
-                    FRM.ConnectionStatus(6);
+                    FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
                     Form1.Rezervasyon rez = new Form1.Rezervasyon();
 
                     HtmlElement form1 = wbDoc.All["form1"];

@@ -24,7 +24,7 @@ namespace VelvoDor
         /// <summary>Asks for the ticket's QuickRes answer from the list page, where the request script is injected once.</summary>
         protected override void OpenBooking()
         {
-            FRM.ConnectionStatus(6);
+            FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
             if (wb.Document.GetElementById("ams_http_response") == null)
                 parser.InjectJavascript();
             parser.CallJavascript(FRM.TicketList[FRM.CurrentRez].url, 1);

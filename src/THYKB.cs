@@ -17,7 +17,7 @@ namespace VelvoDor
 
         protected override void OpenBooking()
         {
-            FRM.ConnectionStatus(6);
+            FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
             wb.Navigate(FRM.TicketList[FRM.CurrentRez].url);
         }
 

@@ -70,12 +70,12 @@ namespace VelvoDor
             switch (Stage)
             {
                 case -1:
-                    // A page with an element whose id is animation ends the run with status 1.
+                    // A page with an element whose id is animation ends the run with StatError_.
                     // Otherwise the div of class agentId in the header confirms the login, and
                     // Stage 1 runs at once without waiting for another page load.
                     if (wbDoc.GetElementById("animation") != null)
                     {
-                        FRM.ConnectionStatus(1);
+                        FRM.ConnectionStatus(Form1.ConnStatus.StatError_);
                         FRM.Finish();
                         break;
                     }
@@ -90,7 +90,7 @@ namespace VelvoDor
                     }
                     break;
                 case 0:
-                    FRM.ConnectionStatus(2);
+                    FRM.ConnectionStatus(Form1.ConnStatus.Login_);
                     // When the page already shows the agent id label, the session is logged in, so
                     // login is skipped and the orders page is requested right away.
                     if (wbDoc.Body.InnerText.Contains("Agentur ID"))
@@ -110,11 +110,11 @@ namespace VelvoDor
                     }
                     break;
                 case 1:
-                    FRM.ConnectionStatus(3);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenBookList_);
                     wb.Navigate("https://agent.iati.de/agent/orders/finalized");
                     break;
                 case 2:
-                    FRM.ConnectionStatus(4);
+                    FRM.ConnectionStatus(Form1.ConnStatus.GenInvList_);
 
 
                     // From and to are the same day, so no filtering of the results by date is
@@ -173,10 +173,10 @@ namespace VelvoDor
                             FRM.RezCount++;
                         }
                     }
-                    // With no result rows, the run ends with status 11 before any PNR filtering.
+                    // With no result rows, the run ends as not found (ErrInvList_) before any PNR filtering.
                     if (!newRezFound)
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                         break;
                     }
@@ -191,7 +191,7 @@ namespace VelvoDor
 
                     if (FRM.TicketList.Count > 0)
                     {
-                        FRM.ConnectionStatus(5);
+                        FRM.ConnectionStatus(Form1.ConnStatus.InitGetRez_);
                         FRM.toolStripStatusLabel1.Text = FRM.TicketList.Count + " " + FRM.lang.fetch_info_res_count2;
                         FRM.NextRez();
                         if (FRM.inAction)
@@ -201,12 +201,12 @@ namespace VelvoDor
                     }
                     else
                     {
-                        FRM.ConnectionStatus(11);
+                        FRM.ConnectionStatus(Form1.ConnStatus.ErrInvList_);
                         FRM.Finish();
                     }
                     break;
                 case 4:
-                    FRM.ConnectionStatus(6);
+                    FRM.ConnectionStatus(Form1.ConnStatus.ProrezInvent_);
                     Form1.Rezervasyon RezBilgileri = new Form1.Rezervasyon();
                     // The entry for this order is found by CurrentRez; CurrentTicket advances per
                     // passenger further down.
