@@ -25,7 +25,7 @@ namespace VelvoDor
         public void NewPage(string url)
         {
             Uri uri = new Uri(url);
-            switch(uri.LocalPath.ToString())
+            switch(uri.LocalPath)
             {
                 case "/Error.aspx":
                     Stage = -1;
@@ -134,7 +134,7 @@ namespace VelvoDor
                         // Every option is cleared first so that only the matching option ends up
                         // selected. The match is on either the visible text or the value "3".
                         ticket1.SetAttribute("selected", "");
-                        if (ticket1.InnerText == "Onaylanmış" || ticket1.GetAttribute("value").ToString() == "3")
+                        if (ticket1.InnerText == "Onaylanmış" || ticket1.GetAttribute("value") == "3")
                         {
                             ticket1.SetAttribute("selected", "selected");
                         }
@@ -144,7 +144,7 @@ namespace VelvoDor
                     foreach (HtmlElement ticket2 in Tickets2)
                     {
                         ticket2.SetAttribute("selected", "");
-                        if (ticket2.InnerText == "Onayla" || ticket2.GetAttribute("value").ToString() == "3")
+                        if (ticket2.InnerText == "Onayla" || ticket2.GetAttribute("value") == "3")
                         {
                             ticket2.SetAttribute("selected", "selected");
                         }
@@ -158,7 +158,7 @@ namespace VelvoDor
                     HtmlElementCollection Tickets = wbDoc.GetElementsByTagName("a");
                     foreach (HtmlElement ticket in Tickets)
                     {
-                        string TicketHref = ticket.GetAttribute("href").ToString();
+                        string TicketHref = ticket.GetAttribute("href");
                         if (TicketHref.Contains("PA_BookingView2.aspx?BookingID="))
                         {
                             bilet_bulundu = true;
@@ -265,12 +265,12 @@ namespace VelvoDor
                             // The two amounts for one price kind are joined by a newline, with
                             // decimal commas turned into dots. For example, "12,50" and "3,00"
                             // become "12.50\n3.00" before evaluation.
-                            yolcu.ucret = FRM.EvalPriceExp((tCol[6].InnerText + "\n" + tCol[11].InnerText).Replace(',', '.')).ToString();
-                            yolcu.vergi =  FRM.EvalPriceExp((tCol[7].InnerText + "\n" + tCol[12].InnerText).Replace(',', '.')).ToString();
-                            yolcu.surcharge = FRM.EvalPriceExp((tCol[8].InnerText + "\n" + tCol[13].InnerText).Replace(',', '.')).ToString();
+                            yolcu.ucret = FRM.EvalPriceExp((tCol[6].InnerText + "\n" + tCol[11].InnerText).Replace(',', '.'));
+                            yolcu.vergi =  FRM.EvalPriceExp((tCol[7].InnerText + "\n" + tCol[12].InnerText).Replace(',', '.'));
+                            yolcu.surcharge = FRM.EvalPriceExp((tCol[8].InnerText + "\n" + tCol[13].InnerText).Replace(',', '.'));
                             // The total is built from the three already evaluated strings, not
                             // from the raw cells.
-                            yolcu.fiyat = FRM.EvalPriceExp(yolcu.ucret + "\n" + yolcu.vergi + "\n" + yolcu.surcharge).ToString();
+                            yolcu.fiyat = FRM.EvalPriceExp(yolcu.ucret + "\n" + yolcu.vergi + "\n" + yolcu.surcharge);
                             rez.yolcular.Add(yolcu);
                             FRM.CurrentTicket++;
                             //add an empty ticket for each additional passenger

@@ -50,7 +50,7 @@ namespace VelvoDor
         {
             Uri myURL = new Uri(url);
             bool doRun = true;
-            switch (myURL.LocalPath.ToString())
+            switch (myURL.LocalPath)
             {
                 // GIRIS
                 case "/Error.jsp":
@@ -134,7 +134,7 @@ namespace VelvoDor
                                 // Climbs from the icon up to its enclosing table. If no icon
                                 // exists, tableError stays null, the next lookup throws into the
                                 // empty catch, errMsg stays empty and the run finishes.
-                                while (tableError.TagName.ToUpper().ToString() != "TABLE")
+                                while (tableError.TagName.ToUpper() != "TABLE")
                                 {
                                     tableError = tableError.Parent;
 
@@ -147,13 +147,13 @@ namespace VelvoDor
                         {
                             // The icon sits in a warning cell too, so only a warning cell without
                             // an img is taken as the message text.
-                            if (itemElement.GetAttribute("classname").ToString() == "warning" && itemElement.GetElementsByTagName("img").Count == 0)
+                            if (itemElement.GetAttribute("classname") == "warning" && itemElement.GetElementsByTagName("img").Count == 0)
                             {
-                                errMsg = itemElement.InnerText.Trim().ToString();
+                                errMsg = itemElement.InnerText.Trim();
                             }
                             else if (itemElement.InnerHtml.Contains("Hata Kodu:"))
                             {
-                                string errNum = itemElement.GetElementsByTagName("b")[0].InnerText.Trim().ToString();
+                                string errNum = itemElement.GetElementsByTagName("b")[0].InnerText.Trim();
                             }
                         }
                     }
@@ -261,7 +261,7 @@ namespace VelvoDor
                     List<string[]> allTickets = new List<string[]>();
                     foreach (HtmlElement one in allRez)
                     {
-                        allrezUrl = one.GetAttribute("href").ToString();
+                        allrezUrl = one.GetAttribute("href");
                         if (allrezUrl.Contains("RezvEdit.jsp?"))
                         {
                             tmp_biletstruct = new Form1.Ticket_Struct();
@@ -643,12 +643,12 @@ namespace VelvoDor
                 case 7:
                     HtmlElement form1_tamamBilgi = wbDoc.All["form1"];
                     Form1.Acente_Struct galibKisiBilgileri = new Form1.Acente_Struct();
-                    galibKisiBilgileri.ad = form1_tamamBilgi.All["ContactName"].GetAttribute("value").ToString();
-                    galibKisiBilgileri.email = form1_tamamBilgi.All["Email"].GetAttribute("value").ToString();
+                    galibKisiBilgileri.ad = form1_tamamBilgi.All["ContactName"].GetAttribute("value");
+                    galibKisiBilgileri.email = form1_tamamBilgi.All["Email"].GetAttribute("value");
                     // The phone is the country code, area code and number joined with no
                     // separators.
-                    galibKisiBilgileri.telefon = form1_tamamBilgi.All["PhoneCountryCode"].GetAttribute("value").ToString() +
-                        form1_tamamBilgi.All["PhoneAreaCode"].GetAttribute("value").ToString() + form1_tamamBilgi.All["PhoneNumber"].GetAttribute("value").ToString();
+                    galibKisiBilgileri.telefon = form1_tamamBilgi.All["PhoneCountryCode"].GetAttribute("value") +
+                        form1_tamamBilgi.All["PhoneAreaCode"].GetAttribute("value") + form1_tamamBilgi.All["PhoneNumber"].GetAttribute("value");
                     FRM.Rezervasyonlar[FRM.Rezervasyonlar.Count - 1].acente = galibKisiBilgileri;
 
                     // burda bi ara gelsin yazmaya basliyorum

@@ -36,7 +36,7 @@ namespace VelvoDor
         {
             Uri page = new Uri(url);
 
-            switch (page.LocalPath.ToString())
+            switch (page.LocalPath)
             {
                 case "/Error.jsp":
                     Stage = -1; //Error Screen
@@ -99,7 +99,7 @@ namespace VelvoDor
                             {
                                 warning_node = elm.Parent;
 
-                                while (warning_node.TagName.ToUpper().ToString() != "TABLE") warning_node = warning_node.Parent;
+                                while (warning_node.TagName.ToUpper() != "TABLE") warning_node = warning_node.Parent;
 
                                 break;
                             }
@@ -108,13 +108,13 @@ namespace VelvoDor
                         // If no exclamation icon was found, warning_node is null and this throws;
                         // errorInfo then stays empty and the else branch below finishes the run.
                         foreach(HtmlElement elm in warning_node.GetElementsByTagName("td")) {
-                            if(elm.GetAttribute("classname").ToString() == "warning" && elm.GetElementsByTagName("img").Count == 0)
+                            if(elm.GetAttribute("classname") == "warning" && elm.GetElementsByTagName("img").Count == 0)
                             {
-                                errorInfo = elm.InnerText.Trim().ToString();
+                                errorInfo = elm.InnerText.Trim();
                             }
                             else if(elm.InnerHtml.Contains("Error Code\\Hata Kodu:"))
                             {
-                                string errorCode = elm.GetElementsByTagName("b")[0].InnerText.Trim().ToString();
+                                string errorCode = elm.GetElementsByTagName("b")[0].InnerText.Trim();
                             }
                         }
                     }
@@ -227,7 +227,7 @@ namespace VelvoDor
 
                     foreach (HtmlElement elm in refs)
                     {
-                        link = elm.GetAttribute("href").ToString();
+                        link = elm.GetAttribute("href");
                         if (link.Contains("RezvEdit.jsp?"))
                         {
                             // A row counts as a ticket only if its link points to RezvEdit.jsp.
@@ -265,7 +265,7 @@ namespace VelvoDor
                             {
                                 // The two cells are joined with a newline before EvalPriceExp
                                 // evaluates them as one expression.
-                                temp_ticket.ucret = FRM.EvalPriceExp(what123[4].InnerText.Trim() + "\n" + what123[13].InnerText.Trim()).ToString();
+                                temp_ticket.ucret = FRM.EvalPriceExp(what123[4].InnerText.Trim() + "\n" + what123[13].InnerText.Trim());
                             }
                             catch (Exception e) { temp_ticket.ucret = "0.00"; }
 
@@ -273,7 +273,7 @@ namespace VelvoDor
                             {
                                 temp_ticket.vergi = FRM.EvalPriceExp(
                                                         what123[5].InnerText.Trim() + "\n" +  what123[6].InnerText.Trim() + "\n" +
-                                                        what123[7].InnerText.Trim() + "\n" + what123[8].InnerText.Trim()).ToString();
+                                                        what123[7].InnerText.Trim() + "\n" + what123[8].InnerText.Trim());
 
                             }
                             catch (Exception e) { temp_ticket.vergi = "0.00"; }
@@ -281,7 +281,7 @@ namespace VelvoDor
                             try
                             {
                                 temp_ticket.surcharge = FRM.EvalPriceExp(
-                                                        what123[12].InnerText.Trim()).ToString();
+                                                        what123[12].InnerText.Trim());
                             }
                             catch (Exception e) { temp_ticket.surcharge = "0.00"; }
 
@@ -604,7 +604,7 @@ namespace VelvoDor
             {
                 if (matchFound)
                 {
-                    if (wbDoc.All[index].TagName.ToString() == elmTag)
+                    if (wbDoc.All[index].TagName == elmTag)
                     {
                         return wbDoc.All[index];
                     }

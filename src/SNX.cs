@@ -45,7 +45,7 @@ namespace VelvoDor
         {
             Uri uri = new Uri(url);
             bool doWork = true;
-            Console.WriteLine(uri.PathAndQuery.ToString());
+            Console.WriteLine(uri.PathAndQuery);
             string titleBody = wb.Document.Title;
             // Error pages end the run, but processing still continues below.
             if (titleBody == "PCI - Error report" || titleBody.Contains("HTTP 400") || titleBody.Contains("502: Bad gateway"))
@@ -65,7 +65,7 @@ namespace VelvoDor
                 case "login":
                     if (Stage > 4)
                         doWork = false;
-                    Stage = (uri.Query.ToString().Contains("login.failed") ? -1 : 0);
+                    Stage = (uri.Query.Contains("login.failed") ? -1 : 0);
                     break;
                 case "dashboard":
                     Stage = 1; break;
@@ -280,8 +280,8 @@ namespace VelvoDor
                                 // 12.50 + 3.20 gives "15.7". The result is formatted with the
                                 // current culture, and line 295 parses it again the same way.
                                 ticket[5] = (float.Parse(cols[10].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.')) + float.Parse(cols[11].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.'))).ToString();  //vergi, ESD, airportdues      cols[10] & [11]
-                                ticket[6] = cols[13].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.').ToString();    //XPEN
-                                ticket[7] = cols[15].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.').ToString();    //fiyat
+                                ticket[6] = cols[13].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.');    //XPEN
+                                ticket[7] = cols[15].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.');    //fiyat
                                 ticket[8] = cols[1].InnerText;  //satis yeri
                                 ticket[9] = cols[23].InnerText;                //flugsegmente
                                 ticket[10] = cols[12].InnerText;                //XBAG
@@ -706,7 +706,7 @@ namespace VelvoDor
             {
                 if (found)
                 {
-                    if (wbDoc.All[i].TagName.ToString() == elmTag)
+                    if (wbDoc.All[i].TagName == elmTag)
                         return wbDoc.All[i];
                 }
                 else

@@ -37,7 +37,7 @@ namespace VelvoDor
         {
             Uri myURL = new Uri(url);
             bool dorun = true;
-            switch (myURL.LocalPath.ToString())
+            switch (myURL.LocalPath)
             {
                 case "/agent/main":
                     // First load of the main page gives 0 (login). After the login submit, the
@@ -320,7 +320,7 @@ namespace VelvoDor
                                 {
                                     // vergi is the sum of the two cells after ucret, and surcharge
                                     // the sum of the next two.
-                                    virtual_Yolcu.vergi = FRM.EvalPriceExp(rows[9 + Hescode].InnerText.Trim() + "\n" + rows[10 + Hescode].InnerText.Trim()).ToString();
+                                    virtual_Yolcu.vergi = FRM.EvalPriceExp(rows[9 + Hescode].InnerText.Trim() + "\n" + rows[10 + Hescode].InnerText.Trim());
                                 }
                                 catch (Exception)
                                 {
@@ -329,7 +329,7 @@ namespace VelvoDor
                                 // surchargaleri aktarma
                                 try
                                 {
-                                    virtual_Yolcu.surcharge = FRM.EvalPriceExp(rows[11 + Hescode].InnerText.Trim() + "\n" + rows[12 + Hescode].InnerText.Trim()).ToString();
+                                    virtual_Yolcu.surcharge = FRM.EvalPriceExp(rows[11 + Hescode].InnerText.Trim() + "\n" + rows[12 + Hescode].InnerText.Trim());
                                 }
                                 catch (Exception)
                                 {
@@ -340,7 +340,7 @@ namespace VelvoDor
                                 {
                                     // fiyat is recomputed as ucret plus vergi plus surcharge
                                     // instead of being read from the page.
-                                    virtual_Yolcu.fiyat = FRM.EvalPriceExp(virtual_Yolcu.ucret + "\n" + virtual_Yolcu.vergi + "\n" + virtual_Yolcu.surcharge).ToString();
+                                    virtual_Yolcu.fiyat = FRM.EvalPriceExp(virtual_Yolcu.ucret + "\n" + virtual_Yolcu.vergi + "\n" + virtual_Yolcu.surcharge);
                                 }
                                 catch (Exception)
                                 {
