@@ -635,7 +635,6 @@ namespace VelvoDor
                     break;
 
                 case 6:
-                    HtmlElement form1 = wbDoc.All["form1"];
                     break;
 
                 // Contact page: reads contact name, email and phone from form1 and attaches them

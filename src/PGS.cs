@@ -572,10 +572,8 @@ namespace VelvoDor
 
                     break;
                 case 6:
-                    HtmlElement titleElmA = wbDoc.All["form1"];
-                break;
+                    break;
                 case 7:
-                    HtmlElement titleElmB = wbDoc.All["form1"];
                     break;
                 default:
                     Stage = 0;
