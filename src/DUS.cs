@@ -80,23 +80,23 @@ namespace VelvoDor
                     }
                     else if (linkAgent.Contains("Default.aspx"))
                     {
-                        HtmlElement e7 = wbDoc.GetElementById("ContentPlaceHolder1_BtnLoginWithPIN");
-                        HtmlElement e8 = wbDoc.GetElementById("ContentPlaceHolder1_BT_Login");
+                        HtmlElement btnLoginWithPin = wbDoc.GetElementById("ContentPlaceHolder1_BtnLoginWithPIN");
+                        HtmlElement btnLogin = wbDoc.GetElementById("ContentPlaceHolder1_BT_Login");
 
                         // A null message means no login attempt has been answered yet. Email and
                         // password login takes precedence over PIN login when both buttons exist.
                         if (Mesaj == null)
                         {
-                            if (e8 != null)
+                            if (btnLogin != null)
                             {
                                 wbDoc.GetElementById("ContentPlaceHolder1_TB_Email").SetAttribute("value", FRM.Aktarma.giris_kullanici_adi);
                                 wbDoc.GetElementById("ContentPlaceHolder1_TB_Password").SetAttribute("value", FRM.Aktarma.giris_kullanici_sifre);
-                                e8.InvokeMember("click");
+                                btnLogin.InvokeMember("click");
                             }
-                            else if (e7 != null)
+                            else if (btnLoginWithPin != null)
                             {
                                 wbDoc.GetElementById("ContentPlaceHolder1_TBPINCode").SetAttribute("value", FRM.Aktarma.giris_agent_id);
-                                e7.InvokeMember("click");
+                                btnLoginWithPin.InvokeMember("click");
                             }
                         }
                         else
@@ -128,25 +128,25 @@ namespace VelvoDor
                         wbDoc.GetElementById("ContentPlaceHolder1_TB_PNR").SetAttribute("value", FRM.textPNR.Text.Trim());
                     }
                     //Rezervasyon Durumu
-                    HtmlElementCollection Tickets1 = wbDoc.GetElementById("ContentPlaceHolder1_DD_StatusID").GetElementsByTagName("option");
-                    foreach (HtmlElement ticket1 in Tickets1)
+                    HtmlElementCollection statusOptions = wbDoc.GetElementById("ContentPlaceHolder1_DD_StatusID").GetElementsByTagName("option");
+                    foreach (HtmlElement statusOption in statusOptions)
                     {
                         // Every option is cleared first so that only the matching option ends up
                         // selected. The match is on either the visible text or the value "3".
-                        ticket1.SetAttribute("selected", "");
-                        if (ticket1.InnerText == "Onaylanmış" || ticket1.GetAttribute("value") == "3")
+                        statusOption.SetAttribute("selected", "");
+                        if (statusOption.InnerText == "Onaylanmış" || statusOption.GetAttribute("value") == "3")
                         {
-                            ticket1.SetAttribute("selected", "selected");
+                            statusOption.SetAttribute("selected", "selected");
                         }
                     }
                     //Tarih Aralığı Türü
-                    HtmlElementCollection Tickets2 = wbDoc.GetElementById("ContentPlaceHolder1_DD_DateRangeType").GetElementsByTagName("option");
-                    foreach (HtmlElement ticket2 in Tickets2)
+                    HtmlElementCollection dateRangeOptions = wbDoc.GetElementById("ContentPlaceHolder1_DD_DateRangeType").GetElementsByTagName("option");
+                    foreach (HtmlElement dateRangeOption in dateRangeOptions)
                     {
-                        ticket2.SetAttribute("selected", "");
-                        if (ticket2.InnerText == "Onayla" || ticket2.GetAttribute("value") == "3")
+                        dateRangeOption.SetAttribute("selected", "");
+                        if (dateRangeOption.InnerText == "Onayla" || dateRangeOption.GetAttribute("value") == "3")
                         {
-                            ticket2.SetAttribute("selected", "selected");
+                            dateRangeOption.SetAttribute("selected", "selected");
                         }
                     }
                     wbDoc.GetElementById("ContentPlaceHolder1_BtnList").InvokeMember("click");
