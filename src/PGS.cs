@@ -238,18 +238,18 @@ namespace VelvoDor
                             temp_ticket.pnr = elm.InnerText;
                             temp_ticket.url = link;
 
-                            HtmlElement element1 = elm.Parent.Parent;
-                            HtmlElement element2 = elm.Parent.Parent.NextSibling;
+                            HtmlElement ticketRow = elm.Parent.Parent;
+                            HtmlElement passengerRow = elm.Parent.Parent.NextSibling;
 
 
 
 
-                            HtmlElementCollection what123 = element1.GetElementsByTagName("td");
+                            HtmlElementCollection cells = ticketRow.GetElementsByTagName("td");
 
                             // Cell positions are fixed: 3 is the ticket number, 4 plus 13 the
                             // fare, 5 to 8 the taxes, 12 the surcharge, 15 the total. If an amount
                             // cannot be read, the matching field is taken as zero.
-                            temp_ticket.biletno = what123[3].InnerText;
+                            temp_ticket.biletno = cells[3].InnerText;
 
                             try
                             {
@@ -265,15 +265,15 @@ namespace VelvoDor
                             {
                                 // The two cells are joined with a newline before EvalPriceExp
                                 // evaluates them as one expression.
-                                temp_ticket.ucret = FRM.EvalPriceExp(what123[4].InnerText.Trim() + "\n" + what123[13].InnerText.Trim());
+                                temp_ticket.ucret = FRM.EvalPriceExp(cells[4].InnerText.Trim() + "\n" + cells[13].InnerText.Trim());
                             }
                             catch (Exception e) { temp_ticket.ucret = "0.00"; }
 
                             try
                             {
                                 temp_ticket.vergi = FRM.EvalPriceExp(
-                                                        what123[5].InnerText.Trim() + "\n" +  what123[6].InnerText.Trim() + "\n" +
-                                                        what123[7].InnerText.Trim() + "\n" + what123[8].InnerText.Trim());
+                                                        cells[5].InnerText.Trim() + "\n" +  cells[6].InnerText.Trim() + "\n" +
+                                                        cells[7].InnerText.Trim() + "\n" + cells[8].InnerText.Trim());
 
                             }
                             catch (Exception e) { temp_ticket.vergi = "0.00"; }
@@ -281,13 +281,13 @@ namespace VelvoDor
                             try
                             {
                                 temp_ticket.surcharge = FRM.EvalPriceExp(
-                                                        what123[12].InnerText.Trim());
+                                                        cells[12].InnerText.Trim());
                             }
                             catch (Exception e) { temp_ticket.surcharge = "0.00"; }
 
                             try
                             {
-                                temp_ticket.fiyat = FRM.EvalPriceExp(what123[15].InnerText);
+                                temp_ticket.fiyat = FRM.EvalPriceExp(cells[15].InnerText);
                             }
                             catch (Exception e) { temp_ticket.fiyat = "0.00"; }
 
@@ -303,7 +303,7 @@ namespace VelvoDor
                                 // holding "surname name(s)\gender". All words after the first
                                 // token are the given name, e.g. "DOE JOHN PAUL" gives soyad DOE,
                                 // ad "JOHN PAUL".
-                                string[] parts = element2.InnerText.Split(':'); // satis yeri bilet turu tarih cinsiyet - unvan
+                                string[] parts = passengerRow.InnerText.Split(':'); // satis yeri bilet turu tarih cinsiyet - unvan
                                 temp_ticket.satis_yeri = parts[0].Trim();
                                 string[] parts2 = parts[2].Split('\\'); // ad soyad cinsiyet
                                 string[] parts3 = parts2[0].Trim().Split(' ');
@@ -381,28 +381,28 @@ namespace VelvoDor
 
                     for (int i = 0; i < outputList.Count(); i++)
                     {
-                        Form1.Ticket_Struct tempA = new Form1.Ticket_Struct();
+                        Form1.Ticket_Struct ticket = new Form1.Ticket_Struct();
 
-                        tempA.url = outputList[i][0];
-                        tempA.pnr = outputList[i][1];
-                        tempA.biletno = outputList[i][2];
-                        tempA.ad = outputList[i][3];
-                        tempA.soyad = outputList[i][4];
-                        tempA.cinsiyet = outputList[i][5];
-                        tempA.ucret = outputList[i][6];
-                        tempA.vergi = outputList[i][7];
-                        tempA.surcharge = outputList[i][8];
-                        tempA.fiyat = outputList[i][9];
+                        ticket.url = outputList[i][0];
+                        ticket.pnr = outputList[i][1];
+                        ticket.biletno = outputList[i][2];
+                        ticket.ad = outputList[i][3];
+                        ticket.soyad = outputList[i][4];
+                        ticket.cinsiyet = outputList[i][5];
+                        ticket.ucret = outputList[i][6];
+                        ticket.vergi = outputList[i][7];
+                        ticket.surcharge = outputList[i][8];
+                        ticket.fiyat = outputList[i][9];
 
                         // Tickets with a zero total are dropped. RezCount goes up for the first
                         // ticket and when the PNR differs from the previously added ticket, so it
                         // counts reservations on the assumption that tickets of one PNR are
                         // adjacent.
-                        if(float.Parse(tempA.fiyat) != 0)
+                        if(float.Parse(ticket.fiyat) != 0)
                         {
                             try
                             {
-                                if (FRM.TicketList.Count == 0 || FRM.TicketList[FRM.TicketList.Count - 1].pnr != tempA.pnr)
+                                if (FRM.TicketList.Count == 0 || FRM.TicketList[FRM.TicketList.Count - 1].pnr != ticket.pnr)
                                 {
                                     FRM.RezCount++;
                                 }
@@ -413,7 +413,7 @@ namespace VelvoDor
                                 // only if the comparison throws.
                                 FRM.RezCount++;
                             }
-                            FRM.TicketList.Add(tempA);
+                            FRM.TicketList.Add(ticket);
                         }
                     }
 
