@@ -226,14 +226,14 @@ namespace VelvoDor
                 /*---------------------------------------- OHY REZ SORGULA-ADIM 4 ---------------------------------------------------*/
                 case 3:
                     bool divfound = false;
-                    foreach (HtmlElement diviki in wbDoc.GetElementsByTagName("div"))
+                    foreach (HtmlElement div in wbDoc.GetElementsByTagName("div"))
                     {
                         // Picks the div whose own tag carries displayReport while none of its
                         // children do, so the click goes to the element with the handler and not
                         // to an outer container.
-                        if (diviki.OuterHtml.Contains("displayReport") && !diviki.InnerHtml.Contains("displayReport"))
+                        if (div.OuterHtml.Contains("displayReport") && !div.InnerHtml.Contains("displayReport"))
                         {
-                            diviki.InvokeMember("click");
+                            div.InvokeMember("click");
                             divfound = true;
                             break;
                         }
@@ -538,7 +538,7 @@ namespace VelvoDor
 
                     // Remembers ticket-table texts already seen, so each distinct route and date
                     // text adds one entry to ucusBilgileri.
-                    List<string> anemptypnronerr = new List<string>();
+                    List<string> seenRouteTexts = new List<string>();
                     List<string[]> ucusBilgileri = new List<string[]>();
                     if (Table_Main != null)
                     {
@@ -552,18 +552,18 @@ namespace VelvoDor
                             {
                                 if (one.GetAttribute("className") == "dataTable" && one.Parent.InnerText.Contains("Bilet Numaralari"))
                                 {
-                                    foreach (HtmlElement column in one.GetElementsByTagName("tbody")[0].GetElementsByTagName("tr"))
+                                    foreach (HtmlElement row in one.GetElementsByTagName("tbody")[0].GetElementsByTagName("tr"))
                                     {
-                                        if (column.GetAttribute("className").Contains("oddrow"))
+                                        if (row.GetAttribute("className").Contains("oddrow"))
                                         {
                                             try
                                             {
-                                                string flightDateSlashed = column.GetElementsByTagName("td")[2].InnerText.Trim();
-                                                if (flightDateSlashed != "" && !anemptypnronerr.Contains(flightDateSlashed))
+                                                string flightDateSlashed = row.GetElementsByTagName("td")[2].InnerText.Trim();
+                                                if (flightDateSlashed != "" && !seenRouteTexts.Contains(flightDateSlashed))
                                                 {
                                                     string[] temp_station = flightDateSlashed.Split(' ');
                                                     string[] temp_route = temp_station[0].Split('-');
-                                                    anemptypnronerr.Add(flightDateSlashed);
+                                                    seenRouteTexts.Add(flightDateSlashed);
                                                     ucusBilgileri.Add(new string[] { temp_station[1], temp_route[0], temp_route[1] });
                                                 }
                                             }
@@ -640,15 +640,15 @@ namespace VelvoDor
                 // Contact page: reads contact name, email and phone from form1 and attaches them
                 // to the booking stored in Stage 5.
                 case 7:
-                    HtmlElement form1_tamamBilgi = wbDoc.All["form1"];
-                    Form1.Acente_Struct galibKisiBilgileri = new Form1.Acente_Struct();
-                    galibKisiBilgileri.ad = form1_tamamBilgi.All["ContactName"].GetAttribute("value");
-                    galibKisiBilgileri.email = form1_tamamBilgi.All["Email"].GetAttribute("value");
+                    HtmlElement contactForm = wbDoc.All["form1"];
+                    Form1.Acente_Struct contact = new Form1.Acente_Struct();
+                    contact.ad = contactForm.All["ContactName"].GetAttribute("value");
+                    contact.email = contactForm.All["Email"].GetAttribute("value");
                     // The phone is the country code, area code and number joined with no
                     // separators.
-                    galibKisiBilgileri.telefon = form1_tamamBilgi.All["PhoneCountryCode"].GetAttribute("value") +
-                        form1_tamamBilgi.All["PhoneAreaCode"].GetAttribute("value") + form1_tamamBilgi.All["PhoneNumber"].GetAttribute("value");
-                    FRM.Rezervasyonlar[FRM.Rezervasyonlar.Count - 1].acente = galibKisiBilgileri;
+                    contact.telefon = contactForm.All["PhoneCountryCode"].GetAttribute("value") +
+                        contactForm.All["PhoneAreaCode"].GetAttribute("value") + contactForm.All["PhoneNumber"].GetAttribute("value");
+                    FRM.Rezervasyonlar[FRM.Rezervasyonlar.Count - 1].acente = contact;
 
                     // burda bi ara gelsin yazmaya basliyorum
                     FRM.AddReztoList(FRM.Rezervasyonlar[FRM.Rezervasyonlar.Count - 1]);
