@@ -142,14 +142,14 @@ namespace VelvoDor
                 case 3:
                     Form1.Ticket_Struct tmp_biletstruct = new Form1.Ticket_Struct();
                     bool newRezFound = false;
-                    HtmlElementCollection testRez = wbDoc.GetElementById("innerContent").GetElementsByTagName("div");
-                    foreach (HtmlElement testRezItem in testRez)
+                    HtmlElementCollection contentDivs = wbDoc.GetElementById("innerContent").GetElementsByTagName("div");
+                    foreach (HtmlElement contentDiv in contentDivs)
                     {
                         // The sales place comes from the second span of the first half aheader div
                         // and is copied to every order collected below.
-                        if (testRezItem.GetAttribute("className").Contains("half aheader"))
+                        if (contentDiv.GetAttribute("className").Contains("half aheader"))
                         {
-                            tmp_biletstruct.satis_yeri = testRezItem.GetElementsByTagName("span")[1].InnerText;
+                            tmp_biletstruct.satis_yeri = contentDiv.GetElementsByTagName("span")[1].InnerText;
                             break;
                         }
                     }
@@ -159,15 +159,15 @@ namespace VelvoDor
                     {
                         if (tr.GetAttribute("className").Contains("searching"))
                         {              
-                            HtmlElementCollection trs = tr.GetElementsByTagName("td");
+                            HtmlElementCollection cells = tr.GetElementsByTagName("td");
                             newRezFound = true;
                             // ParseParantez pulls the order id out of the row markup; the id is
                             // put into the detail URL, which NewPage maps to Stage 4.
-                            string num = FRM.ParseParantez(tr.OuterHtml);
-                            tmp_biletstruct.url = "https://agent.iati.de/agent/order/detail/approved?id=" + num;
+                            string orderId = FRM.ParseParantez(tr.OuterHtml);
+                            tmp_biletstruct.url = "https://agent.iati.de/agent/order/detail/approved?id=" + orderId;
                             // biletnogreensee etiketinde biletnolar olmadigi icin biletlerden alamiyoruz
                             // o yuzden sadece rezervasyon alinarak bilgiler tamamlanir
-                            tmp_biletstruct.pnr = trs[10].InnerText;
+                            tmp_biletstruct.pnr = cells[10].InnerText;
                             tmp_biletstruct.status = Form1.TicketStatus.Card;
                             FRM.TicketList.Add(tmp_biletstruct);
                             FRM.RezCount++;
@@ -220,17 +220,17 @@ namespace VelvoDor
                     HtmlElement htmlTablePax = getTable("Passagier");
                     HtmlElement htmlTableContact = getTable("E-Mail");
                     // Row 1 of the contact table holds email in cell 0 and phone in cell 1.
-                    HtmlElementCollection acntrows = htmlTableContact.GetElementsByTagName("tr")[1].GetElementsByTagName("td");
+                    HtmlElementCollection contactCells = htmlTableContact.GetElementsByTagName("tr")[1].GetElementsByTagName("td");
 
-                    Form1.Acente_Struct galibacentatele = new Form1.Acente_Struct();
-                    galibacentatele.ad = "";
-                    galibacentatele.email = acntrows[0].InnerText;
-                    galibacentatele.telefon = acntrows[1].InnerText;
-                    if (galibacentatele.telefon == null)
+                    Form1.Acente_Struct contact = new Form1.Acente_Struct();
+                    contact.ad = "";
+                    contact.email = contactCells[0].InnerText;
+                    contact.telefon = contactCells[1].InnerText;
+                    if (contact.telefon == null)
                     {
-                      galibacentatele.telefon=  acntrows[2].InnerText;
+                      contact.telefon=  contactCells[2].InnerText;
                     }
-                    RezBilgileri.acente = galibacentatele;
+                    RezBilgileri.acente = contact;
 
                     // ctr++ makes the first row (the header) fail the test and counts every row
                     // after it.
@@ -241,16 +241,16 @@ namespace VelvoDor
                         {
                                 try
                                 {
-                                    HtmlElementCollection rowelecol = row.GetElementsByTagName("td");
+                                    HtmlElementCollection cells = row.GetElementsByTagName("td");
                                     Form1.Ucus_Struct ucus = new Form1.Ucus_Struct();
-                                    ucus.ucus_no = rowelecol[1].InnerText;
-                                    ucus.kalkis_yeri = FRM.ParseParantez(rowelecol[3].InnerText);
-                                    ucus.varis_yeri = FRM.ParseParantez(rowelecol[4].InnerText);
+                                    ucus.ucus_no = cells[1].InnerText;
+                                    ucus.kalkis_yeri = FRM.ParseParantez(cells[3].InnerText);
+                                    ucus.varis_yeri = FRM.ParseParantez(cells[4].InnerText);
                                     // Cell 6 holds departure as date and time separated by a dash;
                                     // only the time part after the dash is taken from cell 7.
-                                    ucus.tarih = rowelecol[6].InnerText.Split('-')[0].Trim();
-                                    ucus.kalkis_saati = rowelecol[6].InnerText.Split('-')[1].Trim();
-                                    ucus.varis_saati = rowelecol[7].InnerText.Split('-')[1].Trim();
+                                    ucus.tarih = cells[6].InnerText.Split('-')[0].Trim();
+                                    ucus.kalkis_saati = cells[6].InnerText.Split('-')[1].Trim();
+                                    ucus.varis_saati = cells[7].InnerText.Split('-')[1].Trim();
                                     RezBilgileri.ucuslar.Add(ucus);
                                 }
                                 catch (Exception)
@@ -262,7 +262,7 @@ namespace VelvoDor
                     ctr = 0;
                     foreach (HtmlElement row in htmlTablePax.GetElementsByTagName("tr"))
                     {
-                        HtmlElementCollection rows = row.GetElementsByTagName("td");
+                        HtmlElementCollection cells = row.GetElementsByTagName("td");
                         // A header cell HES Code in column 5 shifts every later column by one, so
                         // Hescode is added to those indexes. Example: with that column, the ticket
                         // number is read from cell 6 and ucret from cell 9.
@@ -270,7 +270,7 @@ namespace VelvoDor
                         {
                             Hescode = 1;
                         }
-                        if (ctr++ > 0 && rows.Count > 5)
+                        if (ctr++ > 0 && cells.Count > 5)
                         {
                             try
                             {
@@ -278,7 +278,7 @@ namespace VelvoDor
                                 virtual_Yolcu.status = Form1.TicketStatus.Card;
                                 try
                                 {
-                                    virtual_Yolcu.bilet_no = rows[5 + Hescode].InnerText;
+                                    virtual_Yolcu.bilet_no = cells[5 + Hescode].InnerText;
                                 }
                                 catch (Exception)
                                 {
@@ -287,40 +287,40 @@ namespace VelvoDor
                                 try
                                 {
                                     // Erwachsen=yetiskin Herr=Bay  Frau=Hanim Kind=Cocuk
-                                    string ad_tipicon = rows[0].InnerText;
-                                    string passnameicon = rows[1].InnerText;
+                                    string passengerType = cells[0].InnerText;
+                                    string title = cells[1].InnerText;
                                     // cinsiyet bilgisi
-                                    if (ad_tipicon.Contains("Erwachsen"))
+                                    if (passengerType.Contains("Erwachsen"))
                                     {
                                         // Kleinkind is tested before Kind further down because
                                         // Kind is contained in Kleinkind, and the other order
                                         // would mark infants as CHD.
-                                        if (passnameicon == "Herr")
+                                        if (title == "Herr")
                                             virtual_Yolcu.cinsiyet = "MR";
-                                        else if (passnameicon == "Frau")
+                                        else if (title == "Frau")
                                             virtual_Yolcu.cinsiyet = "MRS";
                                     }
                                     // Yolcu Tipi
-                                    else if (ad_tipicon.Contains("Kleinkind"))
+                                    else if (passengerType.Contains("Kleinkind"))
                                         virtual_Yolcu.cinsiyet = "INF";
-                                    else if (ad_tipicon.Contains("Kind"))
+                                    else if (passengerType.Contains("Kind"))
                                         virtual_Yolcu.cinsiyet = "CHD";
                                 }
                                 catch (Exception)
                                 {
                                 }
                                 // Surname GivenName Olayi
-                                virtual_Yolcu.ad = rows[2].InnerText;
-                                virtual_Yolcu.soyad = rows[3].InnerText;
+                                virtual_Yolcu.ad = cells[2].InnerText;
+                                virtual_Yolcu.soyad = cells[3].InnerText;
 
                                 // Price olayi
-                                virtual_Yolcu.ucret = rows[8 + Hescode].InnerText.ToString();
+                                virtual_Yolcu.ucret = cells[8 + Hescode].InnerText.ToString();
                                 // Vergiler olayi toplam hepsini
                                 try
                                 {
                                     // vergi is the sum of the two cells after ucret, and surcharge
                                     // the sum of the next two.
-                                    virtual_Yolcu.vergi = FRM.EvalPriceExp(rows[9 + Hescode].InnerText.Trim() + "\n" + rows[10 + Hescode].InnerText.Trim());
+                                    virtual_Yolcu.vergi = FRM.EvalPriceExp(cells[9 + Hescode].InnerText.Trim() + "\n" + cells[10 + Hescode].InnerText.Trim());
                                 }
                                 catch (Exception)
                                 {
@@ -329,7 +329,7 @@ namespace VelvoDor
                                 // surchargaleri aktarma
                                 try
                                 {
-                                    virtual_Yolcu.surcharge = FRM.EvalPriceExp(rows[11 + Hescode].InnerText.Trim() + "\n" + rows[12 + Hescode].InnerText.Trim());
+                                    virtual_Yolcu.surcharge = FRM.EvalPriceExp(cells[11 + Hescode].InnerText.Trim() + "\n" + cells[12 + Hescode].InnerText.Trim());
                                 }
                                 catch (Exception)
                                 {
