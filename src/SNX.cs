@@ -16,8 +16,8 @@ namespace VelvoDor
         int invoiceReportNo = 0;
         int count_invoice_report = 0;
         int count_invoice_search = 0;
-        string formHTML1 = "";
-        string formHTML2 = "";
+        string viewPnrFormHtml = "";
+        string reportDetailsFormHtml = "";
         List<string[]> viewDetails = new List<string[]>();
         List<string[]> BigTable = new List<string[]>();
 
@@ -124,7 +124,7 @@ namespace VelvoDor
                     break;
                 #endregion
 
-                #region Case @0
+                #region Case 0
                 case 0:
                     FRM.ConnectionStatus(Form1.ConnStatus.Login_);
                     try
@@ -176,7 +176,7 @@ namespace VelvoDor
                         }
                     }
 
-                    CreateForm1();
+                    CreateViewPnrForm();
                     string JSCODE1 = @"(function(){
                                     document.forms[0].actionName.value ='invoice';
 		                            var single=document.forms[0]._eventId.value = 'createInvoiceReport';
@@ -223,7 +223,7 @@ namespace VelvoDor
                     }
                     count_invoice_report++;
                     HtmlElement tbod = wbDoc.GetElementById("page-invoice-reporting-today-content").GetElementsByTagName("table")[0];
-                    CreateForm2();
+                    CreateReportDetailsForm();
                     if(tbod != null)
                     {
                         foreach (HtmlElement elm in tbod.GetElementsByTagName("a"))
@@ -277,7 +277,7 @@ namespace VelvoDor
                                 ticket[4] = cols[9].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.');     //ucret
                                 // Field 5 is the sum of the two tax columns 10 and 11, for example
                                 // 12.50 + 3.20 gives "15.7". The result is formatted with the
-                                // current culture, and line 295 parses it again the same way.
+                                // current culture, and the merge below parses it again the same way.
                                 ticket[5] = (float.Parse(cols[10].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.')) + float.Parse(cols[11].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.'))).ToString();  //vergi, ESD, airportdues      cols[10] & [11]
                                 ticket[6] = cols[13].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.');    //XPEN
                                 ticket[7] = cols[15].InnerText.Replace(',', '*').Replace('.', ',').Replace('*', '.');    //fiyat
@@ -685,9 +685,9 @@ namespace VelvoDor
                     string str = splitKismi[i].Substring(11);   //kalkis-varis-tarih kismi array[9] index olarak
                     int ctn1 = str.IndexOf('-');
                     int ctn2 = str.IndexOf(' ', ctn1);
-                    string pnr = str.Substring(0, ctn1).Replace(" ", string.Empty);
+                    string flightNo = str.Substring(0, ctn1).Replace(" ", string.Empty);
                     string[] tmpFlight = str.Substring(ctn2+1).Split('-');
-                    result.Add(new string[] { pnr, tmpFlight[0],tmpFlight[1]});
+                    result.Add(new string[] { flightNo, tmpFlight[0],tmpFlight[1]});
                 }
                 catch (Exception) { }
             }
@@ -722,36 +722,36 @@ namespace VelvoDor
         /// view-PNR post carries the same session fields. It is built on the booking list page
         /// because case 6 is reached from stage 5, where this page's form is no longer loaded.
         /// </summary>
-        private void CreateForm1()
+        private void CreateViewPnrForm()
         {
-            formHTML1 = "<form id=\"TRXAMSForm\" action=\"" + wbDoc.Forms[0].GetAttribute("action") + "\" method=\"post\">";
+            viewPnrFormHtml = "<form id=\"TRXAMSForm\" action=\"" + wbDoc.Forms[0].GetAttribute("action") + "\" method=\"post\">";
             foreach (HtmlElement element in wbDoc.Forms[0].GetElementsByTagName("input"))
             {
                 string tmpValue = element.GetAttribute("value");
                 if (element.Name != "" && tmpValue != "")
-                    formHTML1 += "<input type=\"hidden\" name=\"" + element.Name + "\" value=\"" + tmpValue + "\"/>\n";
+                    viewPnrFormHtml += "<input type=\"hidden\" name=\"" + element.Name + "\" value=\"" + tmpValue + "\"/>\n";
             }
-            formHTML1 += "<input type=\"hidden\" name=\"_eventId\" value=\"viewPNR\"/>\n";
-            formHTML1 += "<input type=\"hidden\" name=\"confirmationCode\" value=\"\"/>\n";
-            formHTML1 += "</form>";
+            viewPnrFormHtml += "<input type=\"hidden\" name=\"_eventId\" value=\"viewPNR\"/>\n";
+            viewPnrFormHtml += "<input type=\"hidden\" name=\"confirmationCode\" value=\"\"/>\n";
+            viewPnrFormHtml += "</form>";
         }
 
-        private void CreateForm2()
+        private void CreateReportDetailsForm()
         {
-            formHTML2 = "<form id=\"TRXAMSForm\" action=\"" + wbDoc.Forms[0].GetAttribute("action") + "\" method=\"post\">";
+            reportDetailsFormHtml = "<form id=\"TRXAMSForm\" action=\"" + wbDoc.Forms[0].GetAttribute("action") + "\" method=\"post\">";
             foreach (HtmlElement element in wbDoc.Forms[0].GetElementsByTagName("input"))
             {
                 string tmpValue = element.GetAttribute("value");
                 if (element.Name != "" && tmpValue != "")
-                    formHTML2 += "<input type=\"hidden\" name=\"" + element.Name + "\" value=\"" + tmpValue + "\"/>\n";
+                    reportDetailsFormHtml += "<input type=\"hidden\" name=\"" + element.Name + "\" value=\"" + tmpValue + "\"/>\n";
             }
-            formHTML2 += "<input type=\"hidden\" name=\"_eventId\" value=\"invoicedetails\"/>\n";
-            formHTML2 += "<input type=\"hidden\" name=\"actionName\" value=\"\"/>\n";
-            formHTML2 += "<input type=\"hidden\" name=\"invoiceNum\" value=\"\"/>\n";
-            formHTML2 += "<input type=\"hidden\" name=\"currency\" value=\"\"/>\n";
-            formHTML2 += "<input type=\"hidden\" name=\"fopType\" value=\"\"/>\n";
-            formHTML2 += "<input type=\"hidden\" name=\"invoiceAgencyCode\" value=\"\"/>\n";
-            formHTML2 += "</form>";
+            reportDetailsFormHtml += "<input type=\"hidden\" name=\"_eventId\" value=\"invoicedetails\"/>\n";
+            reportDetailsFormHtml += "<input type=\"hidden\" name=\"actionName\" value=\"\"/>\n";
+            reportDetailsFormHtml += "<input type=\"hidden\" name=\"invoiceNum\" value=\"\"/>\n";
+            reportDetailsFormHtml += "<input type=\"hidden\" name=\"currency\" value=\"\"/>\n";
+            reportDetailsFormHtml += "<input type=\"hidden\" name=\"fopType\" value=\"\"/>\n";
+            reportDetailsFormHtml += "<input type=\"hidden\" name=\"invoiceAgencyCode\" value=\"\"/>\n";
+            reportDetailsFormHtml += "</form>";
         }
 
         /// <summary>
@@ -761,7 +761,7 @@ namespace VelvoDor
         private void InsertSubmitFormViewReportDetails(string actionName, string invoiceNum, string currency, string fopType, string invoiceAgencyCode)
         {
             var divElement = wbDoc.CreateElement("DIV");
-            divElement.InnerHtml = formHTML2;
+            divElement.InnerHtml = reportDetailsFormHtml;
             wbDoc.Body.InsertAdjacentElement(HtmlElementInsertionOrientation.AfterBegin, divElement);
             wbDoc.GetElementById("TRXAMSForm").All["actionName"].SetAttribute("value", actionName);  //invoice
             wbDoc.GetElementById("TRXAMSForm").All["invoiceNum"].SetAttribute("value", invoiceNum);
@@ -774,7 +774,7 @@ namespace VelvoDor
         private void InsertSubmitFormViewPNR(string PNR)
         {
             var divElement = wbDoc.CreateElement("DIV");
-            divElement.InnerHtml = formHTML1;
+            divElement.InnerHtml = viewPnrFormHtml;
             wbDoc.Body.InsertAdjacentElement(HtmlElementInsertionOrientation.AfterBegin, divElement);
             wbDoc.GetElementById("TRXAMSForm").All["confirmationCode"].SetAttribute("value", PNR);
             wbDoc.GetElementById("TRXAMSForm").InvokeMember("submit");  //submit
