@@ -288,7 +288,7 @@ xhttp.onreadystatechange = function() {
         private string getTAXES(string ticketText)
         {
             decimal toplam = 0;
-            decimal yas = 0;
+            decimal tax = 0;
             // The greedy ".*" makes each match run to the last decimal on its line, and the amount
             // is the first decimal in the text after the first colon, so a currency code before
             // it is skipped. Any parse failure stops the loop, leaving only the amounts already
@@ -300,10 +300,10 @@ xhttp.onreadystatechange = function() {
             {
                 while (m.Success)
                 {
-                    string novergiler = Regex.Match(m.Value.Split(':')[1], @"\d+.\d+").Value;
-                    yas = decimal.Parse(novergiler, CultureInfo.InvariantCulture);
+                    string taxText = Regex.Match(m.Value.Split(':')[1], @"\d+.\d+").Value;
+                    tax = decimal.Parse(taxText, CultureInfo.InvariantCulture);
 
-                    toplam += yas;
+                    toplam += tax;
                     m = m.NextMatch();
 
                 }
@@ -315,9 +315,7 @@ xhttp.onreadystatechange = function() {
 
         private string[] parse_PAX_NAME(string PAX_NAME)
         {
-            string none = "";
-            string lastname, firstname, gender = none;
-            gender = lastname = firstname = none;
+            string lastname = "", firstname = "", gender = "";
 
             try
             {
@@ -429,10 +427,10 @@ xhttp.onreadystatechange = function() {
             
 
             string ucus_no = "";
-            string kale, haval;
-            string tarih, hal, kal;
-            kale = haval = "";
-            tarih = hal = kal = "";
+            string kalkis_yeri, varis_yeri;
+            string tarih, kalkis_saati, varis_saati;
+            kalkis_yeri = varis_yeri = "";
+            tarih = kalkis_saati = varis_saati = "";
             string[] str = null;
             List<string[]> list = new List<string[]>();
 
@@ -443,15 +441,15 @@ xhttp.onreadystatechange = function() {
             while (match.Success)
             {
                 ucus_no = "TK" + match.Groups[3].Value;
-                kale = match.Groups[1].Value; //kalkis yeri
-                haval = match.Groups[2].Value;
+                kalkis_yeri = match.Groups[1].Value;
+                varis_yeri = match.Groups[2].Value;
                 tarih = match.Groups[6].Value;
-                hal = match.Groups[4].Value;
+                kalkis_saati = match.Groups[4].Value;
                 // A date that does not match throws out of parse_flightbox, and it is not caught
                 // there.
                 DateTime tarih_dt = DateTime.ParseExact(tarih, "ddMMMyy", CultureInfo.InvariantCulture);
                 tarih = tarih_dt.ToString("dd.MM.yyyy");
-                str = new string[] { ucus_no, kale, haval, tarih, hal, kal };
+                str = new string[] { ucus_no, kalkis_yeri, varis_yeri, tarih, kalkis_saati, varis_saati };
                 list.Add(str);
                 match = match.NextMatch();
                 match_found = true;
@@ -464,23 +462,23 @@ xhttp.onreadystatechange = function() {
                 while (match2.Success)
                 {
                     ucus_no = "TK" + match2.Groups[1].Value;
-                    kale = match2.Groups[3].Value;
-                    haval = match2.Groups[4].Value;
+                    kalkis_yeri = match2.Groups[3].Value;
+                    varis_yeri = match2.Groups[4].Value;
                     tarih = match2.Groups[2].Value;
-                    hal = match2.Groups[5].Value;
-                    kal = match2.Groups[6].Value;
+                    kalkis_saati = match2.Groups[5].Value;
+                    varis_saati = match2.Groups[6].Value;
 
                     DateTime tarih_dt, dt;
                     tarih_dt = DateTime.ParseExact(tarih, "yyyyMMdd", CultureInfo.InvariantCulture);
 
                     // Four-digit times are reformatted, for example "0930" becomes "09:30".
-                    dt = DateTime.ParseExact(hal, "HHmm", CultureInfo.InvariantCulture);
-                    hal = dt.ToString("HH:mm");
-                    dt = DateTime.ParseExact(kal, "HHmm", CultureInfo.InvariantCulture);
-                    kal = dt.ToString("HH:mm");
+                    dt = DateTime.ParseExact(kalkis_saati, "HHmm", CultureInfo.InvariantCulture);
+                    kalkis_saati = dt.ToString("HH:mm");
+                    dt = DateTime.ParseExact(varis_saati, "HHmm", CultureInfo.InvariantCulture);
+                    varis_saati = dt.ToString("HH:mm");
                     tarih = tarih_dt.ToString("dd.MM.yyyy");
 
-                    str = new string[] { ucus_no, kale, haval, tarih, hal, kal };
+                    str = new string[] { ucus_no, kalkis_yeri, varis_yeri, tarih, kalkis_saati, varis_saati };
                     list.Add(str);
                     
                     match2 = match2.NextMatch();
